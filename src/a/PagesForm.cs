@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
-using App.ProfileData.ProfileDataAccess;
-using App.ProfileData.Models;
+using static App.ProfileData.ProfileDataAccess;
+using static App.ProfileData.Models;
 using MetroFramework;
 using MetroFramework.Forms;
 using System.Linq;
@@ -11,7 +11,7 @@ using System.Windows.Forms;
 
 namespace a
 {
-    public partial class PagesForm : MetroForm
+    public partial class MainForm : MetroForm
     {
         // Builds the grid display
         private void BuildGrid()
@@ -209,7 +209,7 @@ namespace a
                 {
                     // The write is still attempted after this failure, so a second error message
                     // can follow.
-                    ShowMessage("Could not create directories. Check your filename and try again");
+                    ShowNotification("Could not create directories. Check your filename and try again");
                 }
 
                 try
@@ -218,22 +218,22 @@ namespace a
                     {
                         // Declining the overwrite returns silently and leaves the existing file
                         // unchanged.
-                        if (ShowConfirm("Page already exists", "Do you want to overwrite the current file?", true, false) == DialogResult.Yes)
+                        if (ShowMessage("Page already exists", "Do you want to overwrite the current file?", true, false) == DialogResult.Yes)
                         {
                             // WriteAllText replaces the whole file.
                             File.WriteAllText(fileName, output);
-                            ShowMessage("Your page has been build"); // final confirmation
+                            ShowNotification("Your page has been build"); // final confirmation
                         }
                     }
                     else
                     {
                         File.WriteAllText(fileName, output);
-                        ShowMessage("Your page has been build"); // final confirmation
+                        ShowNotification("Your page has been build"); // final confirmation
                     }
                 }
                 catch
                 {
-                    ShowMessage("Something went wrong, check the filename and try again");
+                    ShowNotification("Something went wrong, check the filename and try again");
                 }
             }
         }
@@ -250,13 +250,13 @@ namespace a
             }
             catch
             {
-                ShowMessage("Could not find your default browser");
+                ShowNotification("Could not find your default browser");
             }
         }
 
         private void CloseButton_Click(object sender, EventArgs e)
         {
-            CloseForm();
+            BackButtonClick(sender, e);
         }
 
         protected override void Dispose(bool disposing)

@@ -5,13 +5,14 @@ using System.Diagnostics;
 using System.Drawing;
 using System.Text;
 using System.Windows.Forms;
-using App.ProfileData.Common;
-using App.ProfileData.Enums;
-using App.ProfileData.Models;
+using App.ProfileData;
+using static App.ProfileData.Utilities;
+using static App.ProfileData.BuilderConstants;
+using static App.ProfileData.Models;
 using MetroFramework;
 using MetroFramework.Controls;
 using MetroFramework.Forms;
-using Panel = App.ProfileData.Enums.Panel;
+using Panel = App.ProfileData.BuilderConstants.Panel;
 using Database = App.ProfileData.Database;
 using GridCellDataAccess = App.ProfileData.GridCellDataAccess;
 
@@ -20,7 +21,7 @@ namespace a
     public partial class MainForm : MetroForm
     {
         private List<string> sourceLines = new List<string>();
-        private readonly List<Page> pages = new List<Page>();
+        private List<Page> pages = new List<Page>();
 
         public int ProfileId;
         public int FormFieldDefaultId;
@@ -430,13 +431,14 @@ namespace a
                     break;
                 case Panel.About:
                     SetHeader("About TimeBender", "General information about this software", true, false);
+                    aboutLabel2.Text = string.Format("Time saved so far: {0} minutes", Database.Data.GetSecondsSaved() / 60);
                     aboutPanel.Visible = true;
                     break;
                 case Panel.Pages:
                     // Pages need a profile but no columns, so only the profile check is requested.
                     if (ValidateBuilderAction(true, false) == BuilderActionErrors.None)
                     {
-                        LoadPages();
+                        BuildGrid();
                         SetHeader("Pages at the speed of light", "TimeBender can bake your builder results straight into pages", true, false);
                         pagesPanel.Visible = true;
                     }
@@ -714,7 +716,296 @@ namespace a
         }
 
 
+        private void LoadSettings()
+        {
+            Settings settings = Database.Data.GetSettings();
+            MinimizeToTray = settings.IsTrayWhenMinimized;
+            minimizeToTrayCheckBox.Checked = MinimizeToTray;
+            ProfileId = settings.LastUsedProfileId;
+        }
+
+        private void SaveSettingsClick(object sender, EventArgs e)
+        {
+            MinimizeToTray = minimizeToTrayCheckBox.Checked;
+            Database.Data.SetSettings(new Settings { IsTrayWhenMinimized = MinimizeToTray, LastUsedProfileId = ProfileId });
+            ShowNotification("Your settings have been saved");
+        }
+
+        private void ImportProfilesLinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
+        {
+            if (openFileDialog.ShowDialog(this) == DialogResult.OK)
+            {
+                int count = ProfileImporter.ImportProfiles(openFileDialog.FileName);
+                ShowNotification(string.Format("{0} profile(s) have been imported", count));
+            }
+        }
+
+        private void ExportProfilesLinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
+        {
+            if (saveFileDialog.ShowDialog(this) == DialogResult.OK)
+            {
+                var profileIds = new List<int>();
+                foreach (Profile profile in ProfileDataAccess.Data.GetProfiles())
+                {
+                    profileIds.Add(profile.ProfileId);
+                }
+                int count = ProfileExporter.ExportProfiles(profileIds, saveFileDialog.FileName);
+                ShowNotification(string.Format("{0} profile(s) have been exported", count));
+            }
+        }
+
+        private void DonateLinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
+        {
+            OpenDonationPage();
+        }
+
+        #region Profiles
+
+        /// <summary>
+        /// Lists the saved profiles after a first item with id "0": "Select..." in the header,
+        /// a new profile in the profile editor. Returns whether any profile exists.
+        /// </summary>
+        private bool LoadProfiles(ComboBox combo)
+        {
+            List<Profile> profiles = ProfileDataAccess.Data.GetProfiles();
+            var items = new List<Profile>();
+            items.Add(new Profile { Title = combo == profileEditCombo ? "New profile..." : "Select...", ProfileId_s = "0" });
+            items.AddRange(profiles);
+
+            combo.DisplayMember = "Title";
+            combo.ValueMember = "ProfileId_s";
+            combo.DataSource = items;
+            return profiles.Count > 0;
+        }
+
+        private void LoadProfileDetails()
+        {
+            // "0", the new profile, reads back as an empty profile without children.
+            int profileId = Convert.ToInt32(profileEditCombo.SelectedValue);
+            Profile profile = ProfileDataAccess.Data.GetProfile(profileId);
+
+            profileNameBox.Text = profile.Title;
+            profileTextBox2.Text = profile.BasePath;
+            profileTextBox3.Text = profile.Description;
+            profileWrapperBox.Text = profile.WrapperHTML;
+            profileClearBox.Text = profile.ClearHTML;
+            profileGridBox.Text = profile.GridHTML;
+            profileCodeBox.Text = profile.CodeTemplate;
+
+            profileGrid.Rows.Clear();
+            foreach (PageTemplate template in ProfileDataAccess.Data.GetPageTemplates(profileId))
+            {
+                profileGrid.Rows.Add(template.PageTemplateId, template.Title, template.Template);
+            }
+
+            profileFormFieldsGrid.Rows.Clear();
+            foreach (FormField field in ProfileDataAccess.Data.GetFormFields(profileId))
+            {
+                profileFormFieldsGrid.Rows.Add(field.FormFieldId, field.Title, field.Template, field.Prefix, field.Suffix, field.GetTemplate, field.SetTemplate, field.IsDefaultField);
+            }
+
+            profileGridColumnTypesGrid.Rows.Clear();
+            foreach (GridColumnType type in ProfileDataAccess.Data.GetGridColumnTypes(profileId))
+            {
+                profileGridColumnTypesGrid.Rows.Add(type.GridColumnTypeId, type.Title, type.Template, type.IsDefaultField);
+            }
+        }
+
+        private void ProfileEditComboChanged(object sender, EventArgs e)
+        {
+            LoadProfileDetails();
+        }
+
+        private void SaveProfileClick(object sender, EventArgs e)
+        {
+            if (!ControlHelpers.TextBox.hasValue(profileNameBox))
+            {
+                ShowMessage("Oops", "Please enter a name for this profile", false, true);
+                return;
+            }
+
+            var profile = new Profile
+            {
+                ProfileId = Convert.ToInt32(profileEditCombo.SelectedValue),
+                Title = profileNameBox.Text,
+                BasePath = profileTextBox2.Text,
+                Description = profileTextBox3.Text,
+                WrapperHTML = profileWrapperBox.Text,
+                ClearHTML = profileClearBox.Text,
+                GridHTML = profileGridBox.Text,
+                CodeTemplate = profileCodeBox.Text
+            };
+            int profileId = ProfileDataAccess.Data.SetProfile(profile);
+            ProfileDataAccess.Data.SetPageTemplatesFromGrid(profileGrid, profileId);
+            ProfileDataAccess.Data.SetFormFieldsFromGrid(profileFormFieldsGrid, profileId);
+            ProfileDataAccess.Data.SetGridColumnTypesFromGrid(profileGridColumnTypesGrid, profileId);
+
+            LoadProfiles(profileEditCombo);
+            profileEditCombo.SelectedValue = profileId.ToString();
+            ShowNotification("Your profile has been saved");
+        }
+
+        private void CopyProfileLinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
+        {
+            int profileId = Convert.ToInt32(profileEditCombo.SelectedValue);
+            if (profileId > 0)
+            {
+                ProfileDataAccess.Data.CopyProfile(profileId);
+                LoadProfiles(profileEditCombo);
+                ShowNotification("Your profile has been copied");
+            }
+        }
+
+        private void DeleteProfileLinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
+        {
+            int profileId = Convert.ToInt32(profileEditCombo.SelectedValue);
+            if (profileId > 0)
+            {
+                ProfileDataAccess.Data.DeleteProfile(profileId);
+                LoadProfiles(profileEditCombo);
+                ShowNotification("Your profile has been deleted");
+            }
+        }
+
+        #endregion
+
         #region Form Builder
+
+        private void LoadFormBuilder()
+        {
+            formBuilderGrid.Rows.Clear();
+            // Clearing the columns makes InitFormBuilderColumns rebuild them for this profile.
+            formBuilderGrid.Columns.Clear();
+
+            formTemplateBox.Text = string.Empty;
+            clearFormatBox.Text = string.Empty;
+
+            formFieldTypesGrid.Rows.Clear();
+            formFieldTypesGrid.Columns.Clear();
+
+            formOutputBox.Text = string.Empty;
+
+            Profile pData = ProfileDataAccess.Data.GetProfile(ProfileId);
+
+            formTemplateBox.Text = pData.WrapperHTML;
+            clearFormatBox.Text = pData.ClearHTML;
+
+            // The hidden ID column is the key that the template, prefix and suffix lookups compare
+            // against.
+            formFieldTypesGrid.Columns.Add(new DataGridViewTextBoxColumn() { HeaderText = "ID", Name = "tbId", Visible = false });
+            DataGridViewTextBoxColumn ff_c2 = new DataGridViewTextBoxColumn() { HeaderText = "Form field", Name = "tbFormElement", ReadOnly = true, MinimumWidth = 130 };
+            ff_c2.DefaultCellStyle.ForeColor = Color.FromArgb(153, 153, 153);
+            formFieldTypesGrid.Columns.Add(ff_c2);
+            formFieldTypesGrid.Columns.Add(new DataGridViewTextBoxColumn() { HeaderText = "Template", Name = "tbTemplate", MinimumWidth = 400 });
+            formFieldTypesGrid.Columns.Add(new DataGridViewTextBoxColumn() { HeaderText = "Prefix", Name = "tbPrefix", MinimumWidth = 47 });
+            formFieldTypesGrid.Columns.Add(new DataGridViewTextBoxColumn() { HeaderText = "Suffix", Name = "tbSuffix", MinimumWidth = 47 });
+
+            List<FormField> formFields = ProfileDataAccess.Data.GetFormFields(ProfileId);
+
+            if (formFields.Count > 0)
+            {
+                foreach (FormField ff in formFields)
+                {
+                    formFieldTypesGrid.Rows.Add(ff.FormFieldId, ff.Title, ff.Template, ff.Prefix, ff.Suffix);
+                }
+                formFieldTypesGrid.Visible = true;
+                formSettingsLink.Visible = false;
+            }
+            else
+            {
+                formFieldTypesGrid.Visible = false;
+                formSettingsLink.Visible = true;
+            }
+
+            UseOutput(formBuilderCombo, BuilderType.FormBuilder);
+        }
+
+        private void InitFormBuilderColumns()
+        {
+            List<FbColumnProperties> columns = FormBuilderColumns.Helpers.GetFbColumns(string.Join(Environment.NewLine, sourceLines.ToArray()));
+
+            if (formBuilderGrid.Columns["tbId"] == null)
+            {
+                formBuilderGrid.Columns.Add(new DataGridViewTextBoxColumn() { HeaderText = "ID *", Name = "tbId" });
+                formBuilderGrid.Columns.Add(new DataGridViewTextBoxColumn() { HeaderText = "Label", Name = "tbLabel" });
+
+                DataGridViewComboBoxColumn ddlWidth = new DataGridViewComboBoxColumn() { HeaderText = "Width", Name = "ddlWidth" };
+                for (int width = 1; width <= 12; width++)
+                {
+                    ddlWidth.Items.Add(width.ToString());
+                }
+                formBuilderGrid.Columns.Add(ddlWidth);
+
+                DataGridViewComboBoxColumn ddlFormField = new DataGridViewComboBoxColumn()
+                {
+                    HeaderText = "Form field *",
+                    Name = "ddlFormField",
+                    ValueMember = "FormFieldId_s",
+                    DisplayMember = "Title"
+                };
+
+                List<FormField> formfields = ProfileDataAccess.Data.GetFormFields(ProfileId);
+                foreach (FormField ff in formfields)
+                {
+                    ddlFormField.Items.Add(ff);
+                    if (ff.IsDefaultField)
+                    {
+                        FormFieldDefaultId = ff.FormFieldId;
+                    }
+                }
+                ddlFormField.Items.Insert(0, new FormField() { Title = formfields.Count > 0 ? "Select..." : "No form fields available", FormFieldId_s = "0" });
+                formBuilderGrid.Columns.Add(ddlFormField);
+
+                formBuilderGrid.Columns.Add(new DataGridViewTextBoxColumn() { HeaderText = "Attributes", Name = "tbAttributes" });
+                formBuilderGrid.Columns.Add(new DataGridViewCheckBoxColumn() { HeaderText = "Clear after submit?", Name = "cbClear" });
+                formBuilderGrid.Columns.Add(new DataGridViewCheckBoxColumn() { HeaderText = "Include in results?", Name = "cbInclude" });
+            }
+
+            formBuilderGrid.Rows.Clear();
+
+            for (int i = 0; i < columns.Count; i++)
+            {
+                // The values follow column order: ID, label, width, form field value as text,
+                // attributes, clear and include; a new row spans the full width of 12.
+                formBuilderGrid.Rows.Add(columns[i].Id, columns[i].Label, "12", columns[i].FormFieldId.ToString(), columns[i].Attributes, columns[i].Clear, columns[i].Include);
+
+                // A form field ID of 0 falls back to the profile's default form field.
+                if (columns[i].FormFieldId == 0)
+                    formBuilderGrid.Rows[i].Cells["ddlFormField"].Value = FormFieldDefaultId.ToString();
+            }
+        }
+
+        /// <summary>
+        /// Reads a column of the form field type row whose hidden id is the given one; empty when
+        /// none matches.
+        /// </summary>
+        private string GetFormFieldValue(string id, DataGridView grid, string column)
+        {
+            string val = string.Empty;
+            foreach (DataGridViewRow row in grid.Rows)
+            {
+                if (GridCellDataAccess.Data.GetGridCellValue(row.Cells["tbId"]) == id)
+                {
+                    val = GridCellDataAccess.Data.GetGridCellValue(row.Cells[column]);
+                }
+            }
+            return val;
+        }
+
+        private string GetFieldPrefix(string id, DataGridView grid)
+        {
+            return GetFormFieldValue(id, grid, "tbPrefix");
+        }
+
+        private string GetFieldSuffix(string id, DataGridView grid)
+        {
+            return GetFormFieldValue(id, grid, "tbSuffix");
+        }
+
+        private string GetFormFieldTemplate(string id, DataGridView grid)
+        {
+            return GetFormFieldValue(id, grid, "tbTemplate");
+        }
 
         private void EditProfilesLinkClicked(object p, LinkLabelLinkClickedEventArgs s)
         {
@@ -829,11 +1120,13 @@ namespace a
                 }
             }
 
+            Database.Data.SetSecondsSaved(formIndex, SecondsSavedType.FormBuilder);
+
             formOutputBox.Clear();
             var tpl = s.ToString();
             formOutputBox.Text = tpl;
             //persist the builder result
-            SaveBuilderResult(formBuilderCombo, BuilderType.FormBuilder, tpl);
+            UseOutput(formBuilderCombo, BuilderType.FormBuilder, tpl);
         }
 
         private void CopyFormOutputLinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
@@ -854,7 +1147,7 @@ namespace a
             {
                 // define current cell
                 activeCell = ((DataGridView) sender).Rows[e.RowIndex].Cells[e.ColumnIndex];
-                OpenCellEditor();
+                AddExtendedCellEditor();
             }
         }
 
@@ -864,7 +1157,7 @@ namespace a
             {
                 // define current cell
                 activeCell = ((DataGridView) sender).Rows[e.RowIndex].Cells[e.ColumnIndex];
-                OpenCellEditor();
+                AddExtendedCellEditor();
             }
         }
 
@@ -898,7 +1191,7 @@ namespace a
 
         private void GridCellEnter(object sender, DataGridViewCellEventArgs e)
         {
-            BeginGridCellEdit(sender, e);
+            ToggleEditors(sender, e);
         }
 
         private void FormGridCellEnter(object sender, DataGridViewCellEventArgs p)
@@ -912,7 +1205,7 @@ namespace a
             {
                 widthHintLabel.Visible = false;
             }
-            BeginGridCellEdit(sender, p);
+            ToggleEditors(sender, p);
         }
 
         private void FormGridDefaultValuesNeeded(object p, DataGridViewRowEventArgs s)

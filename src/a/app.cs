@@ -4,9 +4,10 @@ using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using System.Drawing;
 using App.ProfileData;
+using BaseForm = App.ProfileData.BuilderConstants;
 namespace a
 {
-    public partial class app : MetroFramework.Forms.MetroForm
+    public partial class MainForm : MetroFramework.Forms.MetroForm
     {
         void ShowRowContextMenu(object sender, MouseEventArgs e)
         {
@@ -57,6 +58,12 @@ namespace a
 		    e.Row.Cells["cbInclude"].Value = true;
 		}
         #region DataGridView: handling row re-ordering & population
+
+        // A combo or text cell opens for editing as soon as it is entered.
+        void ToggleEditors(object sender, DataGridViewCellEventArgs e)
+        {
+            ((DataGridView)sender).BeginEdit(true);
+        }
 
         void OnGridCellSelectionChanged(object sender, DataGridViewCellEventArgs e)
         {
@@ -185,7 +192,7 @@ namespace a
         }
         void ShowGridBuilderPanel(object sender, EventArgs e)
         {
-            ShowPage(BaseForm.Panel.GridBuilder);
+            ShowPanel(BaseForm.Panel.GridBuilder);
         }
         void ogBuildButton_Click(object sender, EventArgs e)
         {
@@ -238,12 +245,12 @@ namespace a
         void EditGridTemplateBox(object sender, System.EventArgs e)
         {
             activeTextBox = gridTemplateBox;
-            ShowNotification();
+            OpenTextBoxEditor();
         }
         void EditGridOutputBox(object sender, System.EventArgs e)
         {
             activeTextBox = gridOutputBox;
-            ShowNotification();
+            OpenTextBoxEditor();
         }
         void OnGridBuilderMouseDown(object sender, System.Windows.Forms.MouseEventArgs e)
         {
@@ -251,7 +258,7 @@ namespace a
         }
         void OpenProfilesPanel(object sender, LinkLabelLinkClickedEventArgs e)
         {
-            ShowPage(BaseForm.Panel.Profiles);
+            ShowPanel(BaseForm.Panel.Profiles);
         }
         void OnGridCellActivated(object sender, DataGridViewCellEventArgs e)
         {
@@ -501,7 +508,7 @@ namespace a
         #endregion
         void ShowCodeBuilderPanel(object sender, EventArgs e)
         {
-            ShowPage(BaseForm.Panel.CodeBuilder);
+            ShowPanel(BaseForm.Panel.CodeBuilder);
         }
         void RebuildCodeTemplate(object sender, EventArgs e)
         {
@@ -561,12 +568,12 @@ namespace a
         void EditCodeTemplateBox(object sender, System.EventArgs e)
         {
             activeTextBox = codeTemplateBox;
-            ShowNotification();
+            OpenTextBoxEditor();
         }
         void EditCodeOutputBox(object sender, System.EventArgs e)
         {
             activeTextBox = codeOutputBox;
-            ShowNotification();
+            OpenTextBoxEditor();
         }
         void OnCodeBuilderMouseDown(object sender, System.Windows.Forms.MouseEventArgs e)
         {
@@ -574,7 +581,7 @@ namespace a
         }
         void OpenCodeProfilesPanel(object sender, LinkLabelLinkClickedEventArgs e)
         {
-            ShowPage(BaseForm.Panel.Profiles);
+            ShowPanel(BaseForm.Panel.Profiles);
         }
         void OnCodeCellActivated(object sender, DataGridViewCellEventArgs e)
         {
@@ -617,8 +624,8 @@ namespace a
                 string rftype = GridCellDataAccess.Data.GetGridCellValue(row.Cells["ddlFormField"]);
                 // Prefix and suffix are looked up for every row, including rows that are later
                 // left out.
-                string beforeField = GetPrefix(rftype, formFieldsGrid);
-                string afterField = GetSuffix(rftype, formFieldsGrid);
+                string beforeField = GetFieldPrefix(rftype, formFieldsGrid);
+                string afterField = GetFieldSuffix(rftype, formFieldsGrid);
                 #region check if include?
                 bool doInclude = true;
                 if (row.Cells["cbInclude"].EditedFormattedValue != null)
@@ -913,7 +920,7 @@ namespace a
             extendedEditorBox.Clear();
             extendedEditorPanel.Visible = false;
             // The titles saved in OpenTextEditor are restored and then dropped.
-            ShowNotification(savedFormTitle, savedEditorTitle, true, false);
+            SetHeader(savedFormTitle, savedEditorTitle, true, false);
             savedFormTitle = string.Empty;
             savedEditorTitle = string.Empty;
         }
@@ -922,6 +929,14 @@ namespace a
             CopyToClipboard(extendedEditorBox);
         }
         #region Extended editor overlay panel methods and functions
+        void OpenTextBoxEditor()
+        {
+            OpenTextEditor(activeTextBox.Text, BaseForm.TextEditorType.TextBox);
+        }
+        void AddExtendedCellEditor()
+        {
+            OpenTextEditor(GridCellDataAccess.Data.GetGridCellValue(activeCell), BaseForm.TextEditorType.CellContent);
+        }
         void OpenTextEditor(string val_in, BaseForm.TextEditorType type_in)
         {
             // The current titles are saved before the notification replaces them, so
@@ -932,13 +947,13 @@ namespace a
             switch (type)
             {
                 case BaseForm.TextEditorType.CellContent:
-                    ShowNotification("Extended editor", "Edit your cell contents below", false, false);
+                    SetHeader("Extended editor", "Edit your cell contents below", false, false);
                     break;
                 case BaseForm.TextEditorType.TextBox:
-                    ShowNotification("Extended editor", "Edit your content below", false, false);
+                    SetHeader("Extended editor", "Edit your content below", false, false);
                     break;
                 case BaseForm.TextEditorType.ReadOnly:
-                    ShowNotification("Page preview", "Preview your page output below", false, false);
+                    SetHeader("Page preview", "Preview your page output below", false, false);
                     break;
             }
             extendedEditorPanel.Visible = true;
@@ -956,6 +971,47 @@ namespace a
             ShowRowContextMenu(sender, e);
         }
         #region Saving & building pages methods & functions
+        // Lists the session's pages in a builder's page combo, after a first item for no page.
+        void UseOutput(MetroFramework.Controls.MetroComboBox combo, BaseForm.BuilderType type)
+        {
+            List<Models.Page> items = new List<Models.Page>();
+            items.Add(new Models.Page() { Title = "Select a page...", IdText = "0" });
+            items.AddRange(pages);
+            combo.DisplayMember = "Title";
+            combo.ValueMember = "IdText";
+            combo.DataSource = items;
+        }
+        // Keeps a builder's output in the page chosen in its combo.
+        void UseOutput(MetroFramework.Controls.MetroComboBox combo, BaseForm.BuilderType type, string output)
+        {
+            foreach (Models.Page page in pages)
+            {
+                if (page.IdText == Convert.ToString(combo.SelectedValue))
+                {
+                    switch (type)
+                    {
+                        case BaseForm.BuilderType.FormBuilder:
+                            page.FormResults = output;
+                            break;
+                        case BaseForm.BuilderType.GridBuilder:
+                            page.GridResults = output;
+                            break;
+                        case BaseForm.BuilderType.CodeBuilder:
+                            page.CodeResults = output;
+                            break;
+                    }
+                    ShowNotification(string.Format("The output has been kept in page {0}", page.Title));
+                }
+            }
+        }
+        void CopyToClipboard(MetroFramework.Controls.MetroTextBox box)
+        {
+            if (!string.IsNullOrEmpty(box.Text))
+            {
+                Clipboard.SetText(box.Text);
+                ShowNotification("Copied to clipboard");
+            }
+        }
         void resultsEditor_MouseDown(object sender, MouseEventArgs e)
         {
             ShowRowContextMenu(sender, e);
@@ -976,14 +1032,14 @@ namespace a
 
             if (missingTitle)
             {
-                ShowAlert("Oops", "Please add a title for your pages", false, true);
+                ShowMessage("Oops", "Please add a title for your pages", false, true);
             }
             else
             {
                 // The returned collection replaces the field, so later builds see the saved IDs.
-                pages = PageSaver.SavePages(pages, pageGrid, ProfileId);
+                pages = PageSaver.UpdatePages(pages, pageGrid, ProfileId);
                 ShowNotification("Pages have been saved for this session");
-                ShowPage(BaseForm.Panel.Home);
+                ShowPanel(BaseForm.Panel.Home);
             }
         }
         void resultsEditor_CellClick(object sender, DataGridViewCellEventArgs e)
@@ -1001,7 +1057,7 @@ namespace a
                 int id = Convert.ToInt32(pageGrid.Rows[e.RowIndex].Cells[0].Value);
                 if (id > 0)
                 {
-                    string content = GetPageContent(id);
+                    string content = GetPageOutput(id);
                     OpenTextEditor(content, BaseForm.TextEditorType.ReadOnly);
                 }
                 else
@@ -1019,7 +1075,7 @@ namespace a
                     string ext = Convert.ToString(pageGrid.Rows[e.RowIndex].Cells[3].Value);
                     if (!string.IsNullOrEmpty(ext))
                     {
-                        PageBuilder(id, ext);
+                        BuildPage(id, ext);
                     }
                     else
                     {

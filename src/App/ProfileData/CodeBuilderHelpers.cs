@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Data.SQLite;
-using App.ProfileData.Models;
+using static App.ProfileData.Models;
 
 namespace App.ProfileData {
     class CodeBuilderHelpers {

@@ -2,6 +2,8 @@ namespace App.ProfileData
 {
     using System;
     using System.Data.SQLite;
+    using d = Utilities;
+    using f = BuilderConstants;
 
     internal class Database
     {

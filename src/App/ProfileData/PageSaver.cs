@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using App.ProfileData.Models;
+using static App.ProfileData.Models;
 
 namespace App.ProfileData {
     class PageSaver {

@@ -2,9 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
 using System.Data;
-using App.ProfileData.Models;
+using static App.ProfileData.Models;
 using System.Windows.Forms;
 using System.Data.Common;
+using TimeBender = App.ProfileData.Utilities;
 
 namespace App.ProfileData
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Xml;
-using App.ProfileData.Models;
+using static App.ProfileData.Models;
 
 namespace App.ProfileData
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Xml;
-using App.ProfileData.Models;
+using static App.ProfileData.Models;
 
 namespace App.ProfileData {
     class ProfileImporter
