@@ -26,6 +26,7 @@ namespace App.ProfileData
                 foreach (int profileId in profileIds)
                 {
                     exportProfile = ProfileDataAccess.Data.GetProfile(profileId);
+                    exportProfile.pageTemplates = ProfileDataAccess.Data.GetPageTemplates(profileId);
                     exportProfile.formFields = ProfileDataAccess.Data.GetFormFields(profileId);
                     exportProfile.gridColumnTypes = ProfileDataAccess.Data.GetGridColumnTypes(profileId);
                     exportProfiles.Add(exportProfile);
@@ -56,11 +57,11 @@ namespace App.ProfileData
                         writer.WriteElementString("codetemplate", exportProf.CodeTemplate);
 
                         writer.WriteStartElement("pagetemplates");
-                        foreach (FormField field in exportProf.formFields)
+                        foreach (PageTemplate template in exportProf.pageTemplates)
                         {
                             writer.WriteStartElement("pagetemplate");
-                            writer.WriteElementString("title", field.Title);
-                            writer.WriteElementString("template", field.Template);
+                            writer.WriteElementString("title", template.Title);
+                            writer.WriteElementString("template", template.Template);
                             writer.WriteEndElement();
                         }
                         writer.WriteEndElement();
