@@ -19,7 +19,7 @@ namespace App.ProfileData {
             /// <returns></returns>
             public static List<CbColumnProperties> GetCbColumns(string input)
             {
-                List<String> Columns = new List<String>(input.Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries));
+                List<String> Columns = new List<String>(input.Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries));
                 List<CbColumnProperties> NewColumns = new List<CbColumnProperties>();
 
                 foreach (string c in Columns)

@@ -28,7 +28,7 @@ namespace App.ProfileData {
             /// <returns></returns>
             public static List<FbColumnProperties> GetFbColumns(string input)
             {
-                List<String> Columns = new List<String>(input.Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries));
+                List<String> Columns = new List<String>(input.Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries));
                 List<FbColumnProperties> NewColumns = new List<FbColumnProperties>();
 
                 foreach (string c in Columns)

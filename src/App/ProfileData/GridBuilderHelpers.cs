@@ -18,7 +18,7 @@ namespace App.ProfileData {
             /// <returns></returns>
             public static List<GbColumnProperties> GetGbColumns(string input)
             {
-                List<String> Columns = new List<String>(input.Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries));
+                List<String> Columns = new List<String>(input.Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries));
                 List<GbColumnProperties> NewColumns = new List<GbColumnProperties>();
 
                 foreach (string col in Columns)
