@@ -772,9 +772,16 @@ namespace a
             items.Add(new Profile { Title = combo == profileEditCombo ? "New profile..." : "Select...", ProfileId_s = "0" });
             items.AddRange(profiles);
 
+            // Reloading keeps the combo's choice, so CheckProfiles does not undo what SetHeader
+            // selected.
+            object selected = combo.SelectedValue;
             combo.DisplayMember = "Title";
             combo.ValueMember = "ProfileId_s";
             combo.DataSource = items;
+            if (selected != null)
+            {
+                combo.SelectedValue = selected;
+            }
             return profiles.Count > 0;
         }
 
