@@ -30,7 +30,8 @@ namespace App.Tests
 
     /// <summary>
     /// Each test class starts the program in its constructor, before a test method that names
-    /// the window's types is compiled.
+    /// the window's types is compiled; test classes declare no member of those types, since
+    /// finding the tests would load MetroFramework before the program has started.
     /// </summary>
     public abstract class ProgramTest
     {
@@ -56,6 +57,13 @@ namespace App.Tests
             MainForm form = null;
             Answer(answer, titles ?? new List<string>(), () => { form = new MainForm(); form.Show(); });
             Application.DoEvents();
+            return form;
+        }
+
+        public static MainForm OpenPanel(string tile)
+        {
+            MainForm form = Open();
+            Click(form, tile);
             return form;
         }
 
