@@ -82,33 +82,34 @@ namespace a
             }
             pageGrid.Columns.Add(ddlPageTemplate);
 
-            // Actions
+            // Actions; a link column takes its link settings once it is in the grid, since Mono
+            // fails to set them on a column that belongs to no grid yet.
             {
                 DataGridViewLinkColumn linkView = new DataGridViewLinkColumn()
                 {
                     HeaderText = string.Empty,
                     Name = "lbPrview",
-                    Text = "View results",
-                    UseColumnTextForLinkValue = true,
-                    MinimumWidth = 80,
-                    LinkColor = Color.FromName("HotTrack"),
-                    ActiveLinkColor = Color.FromName("HotTrack"),
-                    TrackVisitedState = false
+                    MinimumWidth = 80
                 };
                 pageGrid.Columns.Add(linkView);
+                linkView.Text = "View results";
+                linkView.UseColumnTextForLinkValue = true;
+                linkView.LinkColor = Color.FromName("HotTrack");
+                linkView.ActiveLinkColor = Color.FromName("HotTrack");
+                linkView.TrackVisitedState = false;
 
                 DataGridViewLinkColumn linkGenerate = new DataGridViewLinkColumn()
                 {
                     HeaderText = string.Empty,
                     Name = "lbGenerate",
-                    Text = "Build page",
-                    UseColumnTextForLinkValue = true,
-                    MinimumWidth = 70,
-                    LinkColor = Color.FromName("HotTrack"),
-                    ActiveLinkColor = Color.FromName("HotTrack"),
-                    TrackVisitedState = false
+                    MinimumWidth = 70
                 };
                 pageGrid.Columns.Add(linkGenerate);
+                linkGenerate.Text = "Build page";
+                linkGenerate.UseColumnTextForLinkValue = true;
+                linkGenerate.LinkColor = Color.FromName("HotTrack");
+                linkGenerate.ActiveLinkColor = Color.FromName("HotTrack");
+                linkGenerate.TrackVisitedState = false;
 
                 foreach (Page page in pages)
                 {
