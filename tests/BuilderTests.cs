@@ -42,8 +42,7 @@ namespace App.Tests
         public void TheGridBuilderRepeatsEachColumnsBlockForTheIncludedRowsAndKeepsTheOutputInThePage()
         {
             int id = SaveProfile();
-            MainForm form = Ui.OpenWith(id, "id", "name", "email");
-            Ui.AddPage(form, "Users", "", "{{root}}/users.html", ProfileDataAccess.Data.GetPageTemplates(id)[0].PageTemplateId);
+            MainForm form = Ui.OpenWithPage(id, "id", "name", "email");
             Ui.Click(form, "gridBuilderTile");
             Assert.True(Ui.Get<Panel>(form, "gridBuilderPanel").Visible);
 
@@ -73,8 +72,7 @@ namespace App.Tests
         public void TheFormBuilderWrapsEachIncludedFieldAndAddsTheClearSnippet()
         {
             int id = SaveProfile();
-            MainForm form = Ui.OpenWith(id, "id", "name", "email");
-            Ui.AddPage(form, "Users", "", "{{root}}/users.html", ProfileDataAccess.Data.GetPageTemplates(id)[0].PageTemplateId);
+            MainForm form = Ui.OpenWithPage(id, "id", "name", "email");
             Ui.Click(form, "formBuilderTile");
             Assert.True(Ui.Get<Panel>(form, "formBuilderPanel").Visible);
 
@@ -102,8 +100,7 @@ namespace App.Tests
         public void TheCodeBuilderFillsTableKeyAndTheFieldTemplatesOfTheIncludedRows()
         {
             int id = SaveProfile();
-            MainForm form = Ui.OpenWith(id, "id", "name", "email");
-            Ui.AddPage(form, "Users", "", "{{root}}/users.html", ProfileDataAccess.Data.GetPageTemplates(id)[0].PageTemplateId);
+            MainForm form = Ui.OpenWithPage(id, "id", "name", "email");
             Ui.Click(form, "codeBuilderTile");
             Assert.True(Ui.Get<Panel>(form, "codeBuilderPanel").Visible);
 
@@ -134,8 +131,7 @@ namespace App.Tests
         public void TheExtendedEditorWritesAnEditedCellBack()
         {
             int id = SaveProfile();
-            MainForm form = Ui.OpenWith(id, "id");
-            Ui.AddPage(form, "Users", "", "{{root}}/users.html", ProfileDataAccess.Data.GetPageTemplates(id)[0].PageTemplateId);
+            MainForm form = Ui.OpenWithPage(id, "id");
             Ui.Click(form, "gridBuilderTile");
             string title = form.Text;
 

@@ -88,6 +88,14 @@ namespace App.Tests
             return form;
         }
 
+        /// <summary>Starts on a profile with the columns and one page on its first page template.</summary>
+        public static MainForm OpenWithPage(int profileId, params string[] columns)
+        {
+            MainForm form = OpenWith(profileId, columns);
+            AddPage(form, "Users", "", "{{root}}/users.html", ProfileDataAccess.Data.GetPageTemplates(profileId)[0].PageTemplateId);
+            return form;
+        }
+
         /// <summary>Adds a page in the Pages screen and saves it.</summary>
         public static void AddPage(MainForm form, string title, string label, string path, int templateId)
         {
