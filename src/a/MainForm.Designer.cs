@@ -151,7 +151,6 @@ namespace a
             this.settingsLink1 = new LinkLabel();
             this.settingsLink2 = new LinkLabel();
             this.aboutPanel = new MetroPanel();
-            this.aboutLabel1 = new MetroLabel();
             this.aboutLabel2 = new MetroLabel();
             this.aboutLink = new LinkLabel();
             this.donateLink = new LinkLabel();
@@ -803,17 +802,12 @@ namespace a
             //
             // aboutPanel
             //
-            this.aboutPanel.Controls.Add(this.aboutLabel1);
             this.aboutPanel.Controls.Add(this.aboutLabel2);
             this.aboutPanel.Controls.Add(this.aboutLink);
             this.aboutPanel.Controls.Add(this.donateLink);
             this.aboutPanel.Location = new Point(20, 45);
             this.aboutPanel.Name = "aboutPanel";
             this.aboutPanel.Size = new Size(960, 600);
-            this.aboutLabel1.Location = new Point(0, 10);
-            this.aboutLabel1.Name = "aboutLabel1";
-            this.aboutLabel1.Size = new Size(900, 40);
-            this.aboutLabel1.Text = "Builds HTML grids, HTML forms and data code from your database columns and bakes them into pages.";
             this.aboutLabel2.Location = new Point(0, 60);
             this.aboutLabel2.Name = "aboutLabel2";
             this.aboutLabel2.Size = new Size(900, 20);
