@@ -24,6 +24,7 @@ namespace App.Tests
 
             Assert.Equal(new[] { "No profiles found" }, titles);
             Assert.True(Ui.Get<Panel>(form, "profilesPanel").Visible);
+            Assert.False(Ui.Get<Panel>(form, "homePanel").Visible);
             form.Close();
 
             string file = Path.Combine(Program.DataHome, "TimeBender", "storage.tbdb");

@@ -325,11 +325,10 @@ namespace a
                     {
                         SetHeader("You're good to go", "Select a profile and choose one of TimeBender's automated builders", false, true);
                     }
-                    // CheckProfiles may open the Profiles panel through a recursive ShowPanel
-                    // call, and the home panel is made visible again afterwards, so both can end
-                    // up visible.
-                    CheckProfiles();
+                    // The home panel is shown first, so that the Profiles panel that CheckProfiles
+                    // may open through a recursive ShowPanel call hides it again.
                     homePanel.Visible = true;
+                    CheckProfiles();
                     break;
                 case Panel.Profiles:
                     SetHeader("Manage profiles", "Tip: Use profiles for each programming language and/or project", true, false);
