@@ -52,17 +52,22 @@ namespace App.Tests
         }
 
         [Fact]
-        public void APageRowWithoutATitleIsRefusedAndNothingIsSaved()
+        public void APageRowWithoutATitleIsRefusedAndOneWithoutATemplateIsSavedWithNone()
         {
             int id = Ui.SaveProfile(new Models.Profile { Title = "Untitled " + Guid.NewGuid() },
                 new[] { new Models.PageTemplate { Title = "Page", Template = "{{grid}}" } }, new Models.FormField[0], new Models.GridColumnType[0]);
             MainForm form = Ui.OpenWith(id, "id");
             Ui.Click(form, "pagesTile");
-            Ui.Get<DataGridView>(form, "pageGrid").Rows.Add(null, null, "Label", "{{root}}/x.html", "0");
+            Ui.Get<DataGridView>(form, "pageGrid").Rows.Add(null, null, "Label", "{{root}}/x.html");
 
             Assert.Equal(new[] { "Oops" }, Ui.Answer(DialogResult.OK, () => Ui.Click(form, "addPageButton")));
             Assert.Empty(Ui.Get<List<Models.Page>>(form, "pages"));
             Assert.True(Ui.Get<Panel>(form, "pagesPanel").Visible);
+
+            Ui.Get<DataGridView>(form, "pageGrid").Rows[0].Cells["tbTitle"].Value = "Users";
+            Ui.Click(form, "addPageButton");
+            Assert.Equal(0, Ui.Get<List<Models.Page>>(form, "pages").Single().PageTemplateId);
+            Assert.True(Ui.Get<Panel>(form, "homePanel").Visible);
             form.Close();
         }
     }

@@ -22,9 +22,8 @@ namespace App.ProfileData {
                 if (!string.IsNullOrEmpty(title))
                 {
                     string path = GridCellDataAccess.Data.GetGridCellValue(row.Cells["tbPath"]);
-                    // A titled row must have a numeric page template value; an empty cell makes
-                    // Convert.ToInt32 throw FormatException.
-                    int pageTemplate = Convert.ToInt32(GridCellDataAccess.Data.GetGridCellValue(row.Cells["ddlPageTemplate"]));
+                    // A titled row with no page template chosen gets 0, the "Select..." entry.
+                    int.TryParse(GridCellDataAccess.Data.GetGridCellValue(row.Cells["ddlPageTemplate"]), out int pageTemplate);
 
                     Page page;
                     
