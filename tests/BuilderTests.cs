@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using a;
@@ -124,6 +125,30 @@ namespace App.Tests
             Assert.Equal(expected, Ui.Get<TextBox>(form, "codeOutputBox").Text);
             Assert.Equal(expected, PageOf(form).CodeResults);
             Assert.Equal(before + 24, Database.Data.GetSecondsSaved());
+            form.Close();
+        }
+
+        /// <summary>Presses on one row and drops what is dragged onto another.</summary>
+        static void Drag(DataGridView grid, int from, int to)
+        {
+            Rectangle source = grid.GetRowDisplayRectangle(from, false), target = grid.GetRowDisplayRectangle(to, false);
+            Ui.Raise(grid, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, source.X + 40, source.Y + 5, 0));
+            Point drop = grid.PointToScreen(new Point(target.X + 40, target.Y + 5));
+            Ui.Raise(grid, "OnDragDrop", new DragEventArgs(new DataObject(grid.Rows[from]), 0, drop.X, drop.Y, DragDropEffects.Move, DragDropEffects.Move));
+        }
+
+        [Fact]
+        public void DroppingARowMovesItAndTheNewRowStaysLast()
+        {
+            MainForm form = Ui.OpenWithPage(SaveProfile(), "id", "name", "email");
+            Ui.Click(form, "gridBuilderTile");
+            var grid = Ui.Get<DataGridView>(form, "gridBuilderGrid");
+
+            Drag(grid, 0, 1);
+            Drag(grid, 3, 0);
+
+            Assert.Equal(new[] { "name", "id", "email" }, grid.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow).Select(r => r.Cells["tbId"].Value));
+            Assert.True(grid.Rows[3].IsNewRow);
             form.Close();
         }
 

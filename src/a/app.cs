@@ -148,8 +148,8 @@ namespace a
 			
 			if (dropRowIndex > -1)
 			{
-				// Nothing can be dropped onto the new-row placeholder.
-				if (!dgv.Rows[dropRowIndex].IsNewRow)
+				// The new-row placeholder is neither dropped onto nor moved.
+				if (!dgv.Rows[dropRowIndex].IsNewRow && !dgv.Rows[dragRowIndex].IsNewRow)
 				{
 					if (e.Effect == DragDropEffects.Move)
 					{
