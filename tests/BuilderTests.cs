@@ -125,6 +125,11 @@ namespace App.Tests
             Assert.Equal(expected, Ui.Get<TextBox>(form, "codeOutputBox").Text);
             Assert.Equal(expected, PageOf(form).CodeResults);
             Assert.Equal(before + 24, Database.Data.GetSecondsSaved());
+
+            // A row added without an ID can be the primary key; the key is then left empty.
+            grid.Rows[grid.Rows.Add()].Cells["cbIsPrimaryKey"].Value = true;
+            Ui.Click(form, "saveCodeButton");
+            Assert.StartsWith("users/:[1 id", Ui.Get<TextBox>(form, "codeOutputBox").Text);
             form.Close();
         }
 

@@ -896,7 +896,7 @@ namespace a
                 {
                     if (row.Cells["cbIsPrimaryKey"].EditedFormattedValue.Equals(true))
                     {
-                        out_id = row.Cells["tbId"].Value.ToString();
+                        out_id = GridCellDataAccess.Data.GetGridCellValue(row.Cells["tbId"]);
                     }
                 }
             }
