@@ -200,11 +200,10 @@ namespace a
                 }
 
                 // GetDirectoryName throws on an invalid path and returns null for a root, which
-                // Directory.CreateDirectory rejects; the catch only covers the call below.
-                string dir = Path.GetDirectoryName(fileName);
+                // Directory.CreateDirectory rejects; the catch covers both.
                 try
                 {
-                    Directory.CreateDirectory(dir);
+                    Directory.CreateDirectory(Path.GetDirectoryName(fileName));
                 }
                 catch
                 {
