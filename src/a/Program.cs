@@ -229,16 +229,20 @@ namespace a
         private void HideNotification(object sender, System.EventArgs e)
         {
             // The timer that raised Tick is stopped and disposed here, so each notification owns
-            // exactly one timer and it fires once; a null sender still hides the label.
+            // exactly one timer and it fires once. Only the newest notification's timer, or a null
+            // sender, hides the label.
             var timer = sender as Timer;
             if (timer != null)
             {
                 timer.Stop();
-                // After disposal the timer is unreachable except through the Tick handler, so this
-                // is the only cleanup it gets.
+                // After disposal the timer is unreachable except through the Tick handler and the
+                // label's Tag, so this is the only cleanup it gets.
                 timer.Dispose();
             }
-            notificationLabel.Visible = false;
+            if (timer == null || notificationLabel.Tag == timer)
+            {
+                notificationLabel.Visible = false;
+            }
         }
 
         private void BackButtonClick(object sender, System.EventArgs e)
@@ -524,10 +528,10 @@ namespace a
         {
             notificationLabel.Text = message;
             notificationLabel.Visible = true;
-            // A new 4000 ms timer is created per call; showing several notifications quickly
-            // leaves several timers running, and the first to fire hides the label for all of
-            // them.
+            // A new 4000 ms timer is created per call; the label keeps the newest one, and only
+            // that one hides it.
             var tmr = new Timer { Interval = 4000, Enabled = true };
+            notificationLabel.Tag = tmr;
             tmr.Tick += HideNotification;
         }
 
