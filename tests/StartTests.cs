@@ -67,7 +67,7 @@ namespace App.Tests
             Assert.Equal("You're good to go", form.Text);
 
             var menu = Ui.Get<ContextMenuStrip>(form, "columnsMenu");
-            Clipboard.SetText("phone,fax");
+            Clipboard.SetText("phone, fax");
             Ui.Raise(menu, "OnItemClicked", new ToolStripItemClickedEventArgs(Ui.Get<ToolStripMenuItem>(form, "pasteColumnsMenuItem")));
             Assert.Equal(new[] { "id", "name", "email", "phone", "fax" }, Ui.Get<List<string>>(form, "sourceLines"));
             Assert.Equal(5, Ui.Get<MetroTile>(form, "columnsTile").TileCount);

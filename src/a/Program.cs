@@ -565,11 +565,11 @@ namespace a
                     {
                         var sb = new StringBuilder();
                         // Clipboard text is split on commas only, so each comma-separated name
-                        // lands on its own line and RefreshColumns trims it into the list.
+                        // lands trimmed on its own line and RefreshColumns adds it to the list.
                         string[] columns = tbColumns.Split(',');
                         foreach (string s in columns)
                         {
-                            sb.AppendFormat("{0}\n\r", s);
+                            sb.AppendFormat("{0}\n\r", s.Trim());
                         }
                         // Leading and trailing line breaks keep pasted names apart from text
                         // already in the box; RefreshColumns then rebuilds the box from the parsed
