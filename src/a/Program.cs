@@ -946,24 +946,7 @@ namespace a
                 }
                 formBuilderGrid.Columns.Add(ddlWidth);
 
-                DataGridViewComboBoxColumn ddlFormField = new DataGridViewComboBoxColumn()
-                {
-                    HeaderText = "Form field *",
-                    Name = "ddlFormField",
-                    ValueMember = "FormFieldId_s",
-                    DisplayMember = "Title"
-                };
-
-                List<FormField> formfields = ProfileDataAccess.Data.GetFormFields(ProfileId);
-                foreach (FormField ff in formfields)
-                {
-                    ddlFormField.Items.Add(ff);
-                    if (ff.IsDefaultField)
-                    {
-                        FormFieldDefaultId = ff.FormFieldId;
-                    }
-                }
-                ddlFormField.Items.Insert(0, new FormField() { Title = formfields.Count > 0 ? "Select..." : "No form fields available", FormFieldId_s = "0" });
+                DataGridViewComboBoxColumn ddlFormField = GetFormFieldColumn();
                 formBuilderGrid.Columns.Add(ddlFormField);
 
                 formBuilderGrid.Columns.Add(new DataGridViewTextBoxColumn() { HeaderText = "Attributes", Name = "tbAttributes" });

@@ -684,6 +684,48 @@ namespace a
             Database.Data.SetSecondsSaved(count, BaseForm.SecondsSavedType.CodeBuilder);
             return iHTML;
         }
+        // The form field combo of the form and code builders: this profile's form fields after
+        // the placeholder entry "0", noting the profile's default form field.
+        DataGridViewComboBoxColumn GetFormFieldColumn()
+        {
+            DataGridViewComboBoxColumn ddlFormField = new DataGridViewComboBoxColumn()
+                                          {
+                                              HeaderText = "Form field *",
+                                              Name = "ddlFormField",
+                                              ValueMember = "FormFieldId_s",
+                                              DisplayMember = "Title"
+                                          };
+
+            List<Models.FormField> formfields = ProfileDataAccess.Data.GetFormFields(ProfileId);
+
+            foreach (Models.FormField ff in formfields)
+            {
+                ddlFormField.Items.Add(ff);
+                if (ff.IsDefaultField)
+                {
+                    FormFieldDefaultId = ff.FormFieldId;
+                }
+            }
+
+            if (formfields.Count > 0)
+            {
+                ddlFormField.Items.Insert(0, new Models.FormField()
+                {
+                    Title = "Select...",
+                    FormFieldId_s = "0"
+                });
+            }
+            else
+            {
+                ddlFormField.Items.Insert(0, new Models.FormField()
+                {
+                    Title = "No form fields available",
+                    FormFieldId_s = "0"
+                });
+            }
+
+            return ddlFormField;
+        }
         void InitCodeBuilderColumns()
         {
             List<Models.CbColumnProperties> columns = CodeBuilderHelpers.Helpers.GetCbColumns(string.Join(Environment.NewLine, sourceLines.ToArray()));
@@ -699,42 +741,7 @@ namespace a
                                               };
                 codeBuilderGrid.Columns.Add(tbId);
 
-                DataGridViewComboBoxColumn ddlFormField = new DataGridViewComboBoxColumn()
-                                              {
-                                                  HeaderText = "Form field *",
-                                                  Name = "ddlFormField",
-                                                  ValueMember = "FormFieldId_s",
-                                                  DisplayMember = "Title"
-                                              };
-
-                List<Models.FormField> formfields = ProfileDataAccess.Data.GetFormFields(ProfileId);
-
-                foreach (Models.FormField ff in formfields)
-                {
-                    ddlFormField.Items.Add(ff);
-                    if (ff.IsDefaultField)
-                    {
-                        FormFieldDefaultId = ff.FormFieldId;
-                    }
-                }
-
-                if (formfields.Count > 0)
-                {
-                    ddlFormField.Items.Insert(0, new Models.FormField()
-                    {
-                        Title = "Select...",
-                        FormFieldId_s = "0"
-                    });
-                }
-                else
-                {
-                    ddlFormField.Items.Insert(0, new Models.FormField()
-                    {
-                        Title = "No form fields available",
-                        FormFieldId_s = "0"
-                    });
-                }
-
+                DataGridViewComboBoxColumn ddlFormField = GetFormFieldColumn();
                 codeBuilderGrid.Columns.Add(ddlFormField);
 
                 DataGridViewCheckBoxColumn cbxFieldPk = new DataGridViewCheckBoxColumn()
