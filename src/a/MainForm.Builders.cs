@@ -4,7 +4,6 @@ using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using System.Drawing;
 using App.ProfileData;
-using BaseForm = App.ProfileData.BuilderConstants;
 namespace a
 {
     public partial class MainForm : MetroFramework.Forms.MetroForm
@@ -192,7 +191,7 @@ namespace a
         }
         void ShowGridBuilderPanel(object sender, EventArgs e)
         {
-            ShowPanel(BaseForm.Panel.GridBuilder);
+            ShowPanel(BuilderConstants.Panel.GridBuilder);
         }
         void ogBuildButton_Click(object sender, EventArgs e)
         {
@@ -204,7 +203,7 @@ namespace a
             gridOutputBox.Clear();
             gridOutputBox.Text = html;
 
-            UseOutput(gridBuilderCombo, BaseForm.BuilderType.GridBuilder, html);
+            UseOutput(gridBuilderCombo, BuilderConstants.BuilderType.GridBuilder, html);
         }
         void ggClearButton_Click(object sender, EventArgs e)
         {
@@ -258,7 +257,7 @@ namespace a
         }
         void OpenProfilesPanel(object sender, LinkLabelLinkClickedEventArgs e)
         {
-            ShowPanel(BaseForm.Panel.Profiles);
+            ShowPanel(BuilderConstants.Panel.Profiles);
         }
         void OnGridCellActivated(object sender, DataGridViewCellEventArgs e)
         {
@@ -329,7 +328,7 @@ namespace a
             }
             // The count is one past the number of included rows. With three included rows, 4 is
             // passed.
-            Database.Data.SetSecondsSaved(count, BaseForm.SecondsSavedType.GridBuilder);
+            Database.Data.SetSecondsSaved(count, BuilderConstants.SecondsSavedType.GridBuilder);
             return iHTML;
         }
         void InitGridBuilderColumns()
@@ -488,7 +487,7 @@ namespace a
                 noGridColumnsLink.Visible = true;
             }
 
-            UseOutput(gridBuilderCombo, BaseForm.BuilderType.GridBuilder);
+            UseOutput(gridBuilderCombo, BuilderConstants.BuilderType.GridBuilder);
         }
         string GetGridColumnId(string ColID)
         {
@@ -508,7 +507,7 @@ namespace a
         #endregion
         void ShowCodeBuilderPanel(object sender, EventArgs e)
         {
-            ShowPanel(BaseForm.Panel.CodeBuilder);
+            ShowPanel(BuilderConstants.Panel.CodeBuilder);
         }
         void RebuildCodeTemplate(object sender, EventArgs e)
         {
@@ -531,7 +530,7 @@ namespace a
             codeOutputBox.Clear();
             codeOutputBox.Text = html;
 
-            UseOutput(codeBuilderCombo, BaseForm.BuilderType.CodeBuilder, html);
+            UseOutput(codeBuilderCombo, BuilderConstants.BuilderType.CodeBuilder, html);
         }
         void OnCodeRowMouseDown(object sender, MouseEventArgs e)
         {
@@ -581,7 +580,7 @@ namespace a
         }
         void OpenCodeProfilesPanel(object sender, LinkLabelLinkClickedEventArgs e)
         {
-            ShowPanel(BaseForm.Panel.Profiles);
+            ShowPanel(BuilderConstants.Panel.Profiles);
         }
         void OnCodeCellActivated(object sender, DataGridViewCellEventArgs e)
         {
@@ -681,7 +680,7 @@ namespace a
                 }
             }
             // As in the grid builder, this receives the included row count plus one.
-            Database.Data.SetSecondsSaved(count, BaseForm.SecondsSavedType.CodeBuilder);
+            Database.Data.SetSecondsSaved(count, BuilderConstants.SecondsSavedType.CodeBuilder);
             return iHTML;
         }
         // The form field combo of the form and code builders: this profile's form fields after
@@ -864,7 +863,7 @@ namespace a
                 noFormFieldsLink.Visible = true;
             }
 
-            UseOutput(codeBuilderCombo, BaseForm.BuilderType.CodeBuilder);
+            UseOutput(codeBuilderCombo, BuilderConstants.BuilderType.CodeBuilder);
         }
         string GetFormFieldGetTemplate(string ColID)
         {
@@ -938,28 +937,28 @@ namespace a
         #region Extended editor overlay panel methods and functions
         void OpenTextBoxEditor()
         {
-            OpenTextEditor(activeTextBox.Text, BaseForm.TextEditorType.TextBox);
+            OpenTextEditor(activeTextBox.Text, BuilderConstants.TextEditorType.TextBox);
         }
         void AddExtendedCellEditor()
         {
-            OpenTextEditor(GridCellDataAccess.Data.GetGridCellValue(activeCell), BaseForm.TextEditorType.CellContent);
+            OpenTextEditor(GridCellDataAccess.Data.GetGridCellValue(activeCell), BuilderConstants.TextEditorType.CellContent);
         }
-        void OpenTextEditor(string val_in, BaseForm.TextEditorType type_in)
+        void OpenTextEditor(string val_in, BuilderConstants.TextEditorType type_in)
         {
             // The current titles are saved before the notification replaces them, so
             // ApplyExtendedEditor can restore them.
             savedFormTitle = this.Text;
             savedEditorTitle = EditorTitleLabel.Text;
-            BaseForm.TextEditorType type = type_in;
+            BuilderConstants.TextEditorType type = type_in;
             switch (type)
             {
-                case BaseForm.TextEditorType.CellContent:
+                case BuilderConstants.TextEditorType.CellContent:
                     SetHeader("Extended editor", "Edit your cell contents below", false, false);
                     break;
-                case BaseForm.TextEditorType.TextBox:
+                case BuilderConstants.TextEditorType.TextBox:
                     SetHeader("Extended editor", "Edit your content below", false, false);
                     break;
-                case BaseForm.TextEditorType.ReadOnly:
+                case BuilderConstants.TextEditorType.ReadOnly:
                     SetHeader("Page preview", "Preview your page output below", false, false);
                     break;
             }
@@ -979,7 +978,7 @@ namespace a
         }
         #region Saving & building pages methods & functions
         // Lists the session's pages in a builder's page combo, after a first item for no page.
-        void UseOutput(MetroFramework.Controls.MetroComboBox combo, BaseForm.BuilderType type)
+        void UseOutput(MetroFramework.Controls.MetroComboBox combo, BuilderConstants.BuilderType type)
         {
             List<Models.Page> items = new List<Models.Page>();
             items.Add(new Models.Page() { Title = "Select a page...", IdText = "0" });
@@ -989,7 +988,7 @@ namespace a
             combo.DataSource = items;
         }
         // Keeps a builder's output in the page chosen in its combo.
-        void UseOutput(MetroFramework.Controls.MetroComboBox combo, BaseForm.BuilderType type, string output)
+        void UseOutput(MetroFramework.Controls.MetroComboBox combo, BuilderConstants.BuilderType type, string output)
         {
             foreach (Models.Page page in pages)
             {
@@ -997,13 +996,13 @@ namespace a
                 {
                     switch (type)
                     {
-                        case BaseForm.BuilderType.FormBuilder:
+                        case BuilderConstants.BuilderType.FormBuilder:
                             page.FormResults = output;
                             break;
-                        case BaseForm.BuilderType.GridBuilder:
+                        case BuilderConstants.BuilderType.GridBuilder:
                             page.GridResults = output;
                             break;
-                        case BaseForm.BuilderType.CodeBuilder:
+                        case BuilderConstants.BuilderType.CodeBuilder:
                             page.CodeResults = output;
                             break;
                     }
@@ -1046,7 +1045,7 @@ namespace a
                 // The returned collection replaces the field, so later builds see the saved IDs.
                 pages = PageSaver.UpdatePages(pages, pageGrid, ProfileId);
                 ShowNotification("Pages have been saved for this session");
-                ShowPanel(BaseForm.Panel.Home);
+                ShowPanel(BuilderConstants.Panel.Home);
             }
         }
         void resultsEditor_CellClick(object sender, DataGridViewCellEventArgs e)
@@ -1065,7 +1064,7 @@ namespace a
                 if (id > 0)
                 {
                     string content = GetPageOutput(id);
-                    OpenTextEditor(content, BaseForm.TextEditorType.ReadOnly);
+                    OpenTextEditor(content, BuilderConstants.TextEditorType.ReadOnly);
                 }
                 else
                 {

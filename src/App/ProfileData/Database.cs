@@ -2,8 +2,6 @@ namespace App.ProfileData
 {
     using System;
     using System.Data.SQLite;
-    using d = Utilities;
-    using f = BuilderConstants;
 
     internal class Database
     {
@@ -18,7 +16,7 @@ namespace App.ProfileData
             public static int GetSecondsSaved()
             {
                 var secondssaved = 0;
-                using ( var connection = new SQLiteConnection( d.SqLite.GetSqLiteConnection() ) )
+                using ( var connection = new SQLiteConnection( Utilities.SqLite.GetSqLiteConnection() ) )
                 {
                     connection.Open();
                     using ( var command = new SQLiteCommand( connection ) )
@@ -42,7 +40,7 @@ namespace App.ProfileData
             /// Adds an estimate to the stored tally as a read-then-write across two separate
             /// connections, so two calls running at once can lose one increment.
             /// </summary>
-            public static void SetSecondsSaved( int fieldcount, f.SecondsSavedType type )
+            public static void SetSecondsSaved( int fieldcount, BuilderConstants.SecondsSavedType type )
             {
                 var secondssaved = GetSecondsSaved();
                 // One field is treated as free, so each builder credits (fieldcount - 1) times its
@@ -50,19 +48,19 @@ namespace App.ProfileData
                 // 0 subtracts, and a type not listed here writes the tally back unchanged.
                 switch ( type )
                 {
-                    case f.SecondsSavedType.FormBuilder:
+                    case BuilderConstants.SecondsSavedType.FormBuilder:
                         // Int32 arithmetic, unchecked by default, so a very large tally or
                         // fieldcount wraps rather than failing.
                         secondssaved = secondssaved + ( ( fieldcount - 1 ) * 11 );
                         break;
-                    case f.SecondsSavedType.GridBuilder:
+                    case BuilderConstants.SecondsSavedType.GridBuilder:
                         secondssaved = secondssaved + ( ( fieldcount - 1 ) * 8 );
                         break;
-                    case f.SecondsSavedType.CodeBuilder:
+                    case BuilderConstants.SecondsSavedType.CodeBuilder:
                         secondssaved = secondssaved + ( ( fieldcount - 1 ) * 12 );
                         break;
                 }
-                using ( var connection = new SQLiteConnection( d.SqLite.GetSqLiteConnection() ) )
+                using ( var connection = new SQLiteConnection( Utilities.SqLite.GetSqLiteConnection() ) )
                 {
                     connection.Open();
                     using ( var command = new SQLiteCommand( connection ) )
@@ -83,7 +81,7 @@ namespace App.ProfileData
             public static Models.Settings GetSettings()
             {
                 var profile = new Models.Settings();
-                using ( var connection = new SQLiteConnection( d.SqLite.GetSqLiteConnection() ) )
+                using ( var connection = new SQLiteConnection( Utilities.SqLite.GetSqLiteConnection() ) )
                 {
                     connection.Open();
                     using ( var command = new SQLiteCommand( connection ) )
@@ -95,7 +93,7 @@ namespace App.ProfileData
                             {
                                 // The column holds an integer flag that is converted to bool by
                                 // the helper, so it must stay numeric in the table.
-                                profile.IsTrayWhenMinimized = d.Helpers.GetBooleanFromInt( Convert.ToInt32( reader[ "IsTrayWhenMinimized" ] ) );
+                                profile.IsTrayWhenMinimized = Utilities.Helpers.GetBooleanFromInt( Convert.ToInt32( reader[ "IsTrayWhenMinimized" ] ) );
                                 profile.LastUsedProfileId = Convert.ToInt32( reader[ "LastUsedProfileID" ] );
                             }
                         }
@@ -112,7 +110,7 @@ namespace App.ProfileData
             /// </summary>
             public static void SetSettings( Models.Settings settings )
             {
-                using ( var connection = new SQLiteConnection( d.SqLite.GetSqLiteConnection() ) )
+                using ( var connection = new SQLiteConnection( Utilities.SqLite.GetSqLiteConnection() ) )
                 {
                     connection.Open();
                     using ( var command = new SQLiteCommand( connection ) )
@@ -134,7 +132,7 @@ namespace App.ProfileData
             /// </summary>
             public static void SetLastUsedProfileId( int profileid )
             {
-                using ( var connection = new SQLiteConnection( d.SqLite.GetSqLiteConnection() ) )
+                using ( var connection = new SQLiteConnection( Utilities.SqLite.GetSqLiteConnection() ) )
                 {
                     connection.Open();
                     using ( var command = new SQLiteCommand( connection ) )
