@@ -193,7 +193,7 @@ namespace a
         {
             ShowPanel(BuilderConstants.Panel.GridBuilder);
         }
-        void ogBuildButton_Click(object sender, EventArgs e)
+        void BuildGridClick(object sender, EventArgs e)
         {
             // The pattern matches each {{columns}}...{{/columns}} block lazily, so two blocks
             // expand separately instead of as one span. Singleline lets a block cross line breaks.
@@ -205,11 +205,11 @@ namespace a
 
             UseOutput(gridBuilderCombo, BuilderConstants.BuilderType.GridBuilder, html);
         }
-        void ggClearButton_Click(object sender, EventArgs e)
+        void CopyGridOutput(object sender, EventArgs e)
         {
             CopyToClipboard(gridOutputBox);
         }
-        void igGridColumnEditor_MouseDown(object sender, MouseEventArgs e)
+        void OnGridRowMouseDown(object sender, MouseEventArgs e)
         {
             RecordDragStart(sender, e);
         }
@@ -1018,7 +1018,7 @@ namespace a
                 ShowNotification("Copied to clipboard");
             }
         }
-        void resultsEditor_MouseDown(object sender, MouseEventArgs e)
+        void OnPagesMouseDown(object sender, MouseEventArgs e)
         {
             ShowRowContextMenu(sender, e);
         }
@@ -1048,7 +1048,7 @@ namespace a
                 ShowPanel(BuilderConstants.Panel.Home);
             }
         }
-        void resultsEditor_CellClick(object sender, DataGridViewCellEventArgs e)
+        void OnPageCellClick(object sender, DataGridViewCellEventArgs e)
         {
             if (e.ColumnIndex == 3)
                 pagesHintLabel.Visible = true;
@@ -1097,7 +1097,7 @@ namespace a
             ToggleEditors(sender, e);
         }
 
-        void resultsEditor_CurrentCellActivedated(object sender, DataGridViewCellEventArgs e)
+        void OnPageCellDoubleClick(object sender, DataGridViewCellEventArgs e)
         {
             if (e.RowIndex > -1)
             {
@@ -1106,7 +1106,7 @@ namespace a
             }
         }
 
-        void resultsEditor_RowsAdded(object sender, DataGridViewRowEventArgs e)
+        void SetDefaultPageRowValues(object sender, DataGridViewRowEventArgs e)
         {
             // New pages start under the {{root}} placeholder path with the placeholder template
             // "0".

@@ -475,7 +475,7 @@ namespace a
             this.gridBuilderGrid.DefaultValuesNeeded += new DataGridViewRowEventHandler(this.SetDefaultGridRowValues);
             this.gridBuilderGrid.CellEnter += new DataGridViewCellEventHandler(this.OnGridCellSelectionChanged);
             this.gridBuilderGrid.CellDoubleClick += new DataGridViewCellEventHandler(this.OnGridCellClick);
-            this.gridBuilderGrid.MouseDown += new MouseEventHandler(this.igGridColumnEditor_MouseDown);
+            this.gridBuilderGrid.MouseDown += new MouseEventHandler(this.OnGridRowMouseDown);
             this.gridBuilderGrid.MouseMove += new MouseEventHandler(this.OnGridRowDrag);
             this.gridBuilderGrid.DragOver += new DragEventHandler(this.OnGridDragOver);
             this.gridBuilderGrid.DragDrop += new DragEventHandler(this.OnGridDragDrop);
@@ -527,12 +527,12 @@ namespace a
             this.saveGridButton.Name = "saveGridButton";
             this.saveGridButton.Size = new Size(120, 28);
             this.saveGridButton.Text = "Build grid";
-            this.saveGridButton.Click += new System.EventHandler(this.ogBuildButton_Click);
+            this.saveGridButton.Click += new System.EventHandler(this.BuildGridClick);
             this.copyGridOutputLink.Location = new Point(400, 528);
             this.copyGridOutputLink.Name = "copyGridOutputLink";
             this.copyGridOutputLink.Size = new Size(160, 20);
             this.copyGridOutputLink.Text = "Copy to clipboard";
-            this.copyGridOutputLink.LinkClicked += new LinkLabelLinkClickedEventHandler(this.ggClearButton_Click);
+            this.copyGridOutputLink.LinkClicked += new LinkLabelLinkClickedEventHandler(this.CopyGridOutput);
             //
             // formBuilderPanel
             //
@@ -747,10 +747,10 @@ namespace a
             this.pageGrid.Location = new Point(0, 0);
             this.pageGrid.Name = "pageGrid";
             this.pageGrid.Size = new Size(960, 520);
-            this.pageGrid.CellClick += new DataGridViewCellEventHandler(this.resultsEditor_CellClick);
-            this.pageGrid.CellDoubleClick += new DataGridViewCellEventHandler(this.resultsEditor_CurrentCellActivedated);
-            this.pageGrid.DefaultValuesNeeded += new DataGridViewRowEventHandler(this.resultsEditor_RowsAdded);
-            this.pageGrid.MouseClick += new MouseEventHandler(this.resultsEditor_MouseDown);
+            this.pageGrid.CellClick += new DataGridViewCellEventHandler(this.OnPageCellClick);
+            this.pageGrid.CellDoubleClick += new DataGridViewCellEventHandler(this.OnPageCellDoubleClick);
+            this.pageGrid.DefaultValuesNeeded += new DataGridViewRowEventHandler(this.SetDefaultPageRowValues);
+            this.pageGrid.MouseClick += new MouseEventHandler(this.OnPagesMouseDown);
             this.pagesHintLabel.Location = new Point(0, 530);
             this.pagesHintLabel.Name = "pagesHintLabel";
             this.pagesHintLabel.Size = new Size(960, 20);

@@ -250,7 +250,7 @@ namespace a
             ShowPanel(Panel.Home);
         }
 
-        private void MainFormResize(object p, System.EventArgs s)
+        private void MainFormResize(object sender, System.EventArgs e)
         {
             // Tray behaviour applies only when the setting is on; otherwise the tray icon is kept
             // hidden whatever the window state.
@@ -274,13 +274,13 @@ namespace a
             }
         }
 
-        private void TrayIconMouseClick(object p, MouseEventArgs s)
+        private void TrayIconMouseClick(object sender, MouseEventArgs e)
         {
-            if (s.Button == MouseButtons.Right)
+            if (e.Button == MouseButtons.Right)
             {
                 trayMenu.Show(MousePosition);
             }
-            else if (s.Button == MouseButtons.Left)
+            else if (e.Button == MouseButtons.Left)
             {
                 // Show must come before restoring the state, because the form was hidden when it
                 // was minimised to the tray.
@@ -598,27 +598,27 @@ namespace a
             RefreshColumns();
         }
 
-        private void FormBuilderTileClick(object p, EventArgs s)
+        private void FormBuilderTileClick(object sender, EventArgs e)
         {
             ShowPanel(Panel.FormBuilder);
         }
 
-        private void SettingsTileClick(object p, EventArgs s)
+        private void SettingsTileClick(object sender, EventArgs e)
         {
             ShowPanel(Panel.Settings);
         }
 
-        private void ProfilesTileClick(object p, EventArgs s)
+        private void ProfilesTileClick(object sender, EventArgs e)
         {
             ShowPanel(Panel.Profiles);
         }
 
-        private void AboutTileClick(object p, EventArgs s)
+        private void AboutTileClick(object sender, EventArgs e)
         {
             ShowPanel(Panel.About);
         }
 
-        private void PagesTileClick(object p, EventArgs e)
+        private void PagesTileClick(object sender, EventArgs e)
         {
             ShowPanel(Panel.Pages);
         }
@@ -1000,7 +1000,7 @@ namespace a
             return GetFormFieldValue(id, grid, "tbTemplate");
         }
 
-        private void EditProfilesLinkClicked(object p, LinkLabelLinkClickedEventArgs s)
+        private void EditProfilesLinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
             formBuilderPanel.Visible = false;
             profilesPanel.Visible = true;
@@ -1012,9 +1012,9 @@ namespace a
         #endregion
 
         #region Drag and drop
-        private void GridMouseMove(object p, MouseEventArgs s)
+        private void GridMouseMove(object sender, MouseEventArgs e)
         {
-            StartRowDrag(p, s);
+            StartRowDrag(sender, e);
         }
 
         private void GridMouseDown(object sender, MouseEventArgs e)
@@ -1187,34 +1187,34 @@ namespace a
             ToggleEditors(sender, e);
         }
 
-        private void FormGridCellEnter(object sender, DataGridViewCellEventArgs p)
+        private void FormGridCellEnter(object sender, DataGridViewCellEventArgs e)
         {
             // Column index 2 is assumed to be the width column, so the hint depends on column
             // order in the designer.
-            if (p.ColumnIndex == 2)
+            if (e.ColumnIndex == 2)
             {
                 widthHintLabel.Visible = true;
             } else
             {
                 widthHintLabel.Visible = false;
             }
-            ToggleEditors(sender, p);
+            ToggleEditors(sender, e);
         }
 
-        private void FormGridDefaultValuesNeeded(object p, DataGridViewRowEventArgs s)
+        private void FormGridDefaultValuesNeeded(object sender, DataGridViewRowEventArgs e)
         {
             // A new form row defaults to field type "0" and is included in the build.
-            s.Row.Cells["ddlFormField"].Value = "0";
-            s.Row.Cells["cbInclude"].Value = true;
+            e.Row.Cells["ddlFormField"].Value = "0";
+            e.Row.Cells["cbInclude"].Value = true;
         }
 
 
-        private void OutputBoxEnter(object p, EventArgs s)
+        private void OutputBoxEnter(object sender, EventArgs e)
         {
             outputHintLabel.Visible = true;
         }
 
-        private void OutputBoxLeave(object p, EventArgs s)
+        private void OutputBoxLeave(object sender, EventArgs e)
         {
             outputHintLabel.Visible = false;
         }
