@@ -65,7 +65,7 @@ namespace App.Tests
             Assert.Equal(before + 32, Database.Data.GetSecondsSaved());
 
             Ui.Click(form, "aboutTile");
-            Assert.Equal("Time saved so far: " + (before + 32) / 60 + " minutes", Ui.Get<Label>(form, "aboutLabel2").Text);
+            Assert.Equal("Time saved so far: " + (before + 32) / 60 + " minutes", Ui.Get<Label>(form, "timeSavedLabel").Text);
             form.Close();
         }
 

@@ -46,7 +46,7 @@ namespace App.Tests
             Ui.Answer(DialogResult.Yes, () => Ui.Cell(form, "pageGrid", "OnCellClick", 6, 0));
             Assert.Equal(expected, File.ReadAllText(file));
 
-            Ui.Click(form, "pagesLink2");
+            Ui.Click(form, "closePagesLink");
             Assert.True(Ui.Get<Panel>(form, "homePanel").Visible);
             form.Close();
         }

@@ -16,13 +16,13 @@ namespace App.Tests
             Assert.Equal("0", Ui.Get<ComboBox>(form, "profileEditCombo").SelectedValue);
             string title = "Web " + Guid.NewGuid();
             Ui.Get<TextBox>(form, "profileNameBox").Text = title;
-            Ui.Get<TextBox>(form, "profileTextBox2").Text = "/srv/site";
-            Ui.Get<TextBox>(form, "profileTextBox3").Text = "A web site";
+            Ui.Get<TextBox>(form, "profileBasePathBox").Text = "/srv/site";
+            Ui.Get<TextBox>(form, "profileDescriptionBox").Text = "A web site";
             Ui.Get<TextBox>(form, "profileWrapperBox").Text = "<div>{{form-field}}</div>";
             Ui.Get<TextBox>(form, "profileClearBox").Text = "clear();";
             Ui.Get<TextBox>(form, "profileGridBox").Text = "<tr>{{columns}}<td/>{{/columns}}</tr>";
             Ui.Get<TextBox>(form, "profileCodeBox").Text = "{{table}}";
-            var pages = Ui.Get<DataGridView>(form, "profileGrid");
+            var pages = Ui.Get<DataGridView>(form, "profilePageTemplatesGrid");
             pages.Rows.Add(null, "Page A", "<a>{{grid}}</a>");
             pages.Rows.Add(null, "Page B", "<b>{{form}}</b>");
             var fields = Ui.Get<DataGridView>(form, "profileFormFieldsGrid");
@@ -63,7 +63,7 @@ namespace App.Tests
             MainForm form = Ui.OpenPanel("profilesTile");
             int before = ProfileDataAccess.Data.GetProfiles().Count;
             Ui.Get<TextBox>(form, "profileNameBox").Text = "   ";
-            Ui.Get<DataGridView>(form, "profileGrid").Rows.Add(null, "Page", "<p/>");
+            Ui.Get<DataGridView>(form, "profilePageTemplatesGrid").Rows.Add(null, "Page", "<p/>");
 
             var titles = Ui.Answer(DialogResult.OK, () => Ui.Click(form, "saveProfileButton"));
 

@@ -43,9 +43,9 @@ namespace App.Tests
             string file = Path.Combine(Program.DataHome, "export-" + Guid.NewGuid() + ".xml");
             MainForm form = Ui.OpenPanel("settingsTile");
 
-            Ui.ChooseFile(Ui.Get<FileDialog>(form, "saveFileDialog"), file, () => Ui.Click(form, "settingsLink2"));
+            Ui.ChooseFile(Ui.Get<FileDialog>(form, "saveFileDialog"), file, () => Ui.Click(form, "exportProfilesLink"));
             Assert.Equal(count + " profile(s) have been exported", Ui.Get<Label>(form, "notificationLabel").Text);
-            Ui.ChooseFile(Ui.Get<FileDialog>(form, "openFileDialog"), file, () => Ui.Click(form, "settingsLink1"));
+            Ui.ChooseFile(Ui.Get<FileDialog>(form, "openFileDialog"), file, () => Ui.Click(form, "importProfilesLink"));
             Assert.Equal(count + " profile(s) have been imported", Ui.Get<Label>(form, "notificationLabel").Text);
 
             Models.Profile imported = ProfileDataAccess.Data.GetProfile(ProfileDataAccess.Data.GetProfiles().Single(p => p.Title == title + " (Imported)").ProfileId);
@@ -65,7 +65,7 @@ namespace App.Tests
             int count = ProfileDataAccess.Data.GetProfiles().Count;
             MainForm form = Ui.OpenPanel("settingsTile");
 
-            Ui.ChooseFile(Ui.Get<FileDialog>(form, "openFileDialog"), file, () => Ui.Click(form, "settingsLink1"));
+            Ui.ChooseFile(Ui.Get<FileDialog>(form, "openFileDialog"), file, () => Ui.Click(form, "importProfilesLink"));
 
             Assert.Equal("0 profile(s) have been imported", Ui.Get<Label>(form, "notificationLabel").Text);
             Assert.Equal(count, ProfileDataAccess.Data.GetProfiles().Count);

@@ -15,9 +15,9 @@ namespace a
         private MetroLabel profileClearLabel;
         private MetroLabel profileGridLabel;
         private MetroLabel profileCodeLabel;
-        private MetroTabPage profileTab4;
+        private MetroTabPage profileFormFieldsTab;
         private DataGridView profileFormFieldsGrid;
-        private MetroTabPage profileTab5;
+        private MetroTabPage profileGridColumnTypesTab;
         private DataGridView profileGridColumnTypesGrid;
         private LinkLabel deleteProfileLink;
         private LinkLabel copyGridOutputLink;
@@ -65,11 +65,11 @@ namespace a
             this.profileGeneralTab = new MetroTabPage();
             this.profileNameLabel = new MetroLabel();
             this.profileNameBox = new MetroTextBox();
-            this.profileLabel2 = new MetroLabel();
-            this.profileTextBox2 = new MetroTextBox();
-            this.profileLabel3 = new MetroLabel();
-            this.profileTextBox3 = new MetroTextBox();
-            this.profileTab2 = new MetroTabPage();
+            this.profileBasePathLabel = new MetroLabel();
+            this.profileBasePathBox = new MetroTextBox();
+            this.profileDescriptionLabel = new MetroLabel();
+            this.profileDescriptionBox = new MetroTextBox();
+            this.profileTemplatesTab = new MetroTabPage();
             this.profileWrapperLabel = new MetroLabel();
             this.profileWrapperBox = new MetroTextBox();
             this.profileClearLabel = new MetroLabel();
@@ -78,11 +78,11 @@ namespace a
             this.profileGridBox = new MetroTextBox();
             this.profileCodeLabel = new MetroLabel();
             this.profileCodeBox = new MetroTextBox();
-            this.profileTab3 = new MetroTabPage();
-            this.profileGrid = new DataGridView();
-            this.profileTab4 = new MetroTabPage();
+            this.profilePageTemplatesTab = new MetroTabPage();
+            this.profilePageTemplatesGrid = new DataGridView();
+            this.profileFormFieldsTab = new MetroTabPage();
             this.profileFormFieldsGrid = new DataGridView();
-            this.profileTab5 = new MetroTabPage();
+            this.profileGridColumnTypesTab = new MetroTabPage();
             this.profileGridColumnTypesGrid = new DataGridView();
             this.saveProfileButton = new MetroButton();
             this.profileLink = new LinkLabel();
@@ -143,15 +143,15 @@ namespace a
             this.pageGrid = new DataGridView();
             this.pagesHintLabel = new MetroLabel();
             this.addPageButton = new MetroButton();
-            this.pagesLink2 = new MetroLink();
+            this.closePagesLink = new MetroLink();
             this.settingsPanel = new MetroPanel();
             this.settingsTrayLabel = new MetroLabel();
             this.minimizeToTrayCheckBox = new MetroCheckBox();
             this.settingsSaveTile = new MetroTile();
-            this.settingsLink1 = new LinkLabel();
-            this.settingsLink2 = new LinkLabel();
+            this.importProfilesLink = new LinkLabel();
+            this.exportProfilesLink = new LinkLabel();
             this.aboutPanel = new MetroPanel();
-            this.aboutLabel2 = new MetroLabel();
+            this.timeSavedLabel = new MetroLabel();
             this.aboutLink = new LinkLabel();
             this.donateLink = new LinkLabel();
             this.SuspendLayout();
@@ -317,19 +317,19 @@ namespace a
             this.profileEditCombo.Size = new Size(300, 24);
             this.profileEditCombo.SelectedIndexChanged += new System.EventHandler(this.ProfileEditComboChanged);
             this.profilesTabControl.Controls.Add(this.profileGeneralTab);
-            this.profilesTabControl.Controls.Add(this.profileTab2);
-            this.profilesTabControl.Controls.Add(this.profileTab3);
-            this.profilesTabControl.Controls.Add(this.profileTab4);
-            this.profilesTabControl.Controls.Add(this.profileTab5);
+            this.profilesTabControl.Controls.Add(this.profileTemplatesTab);
+            this.profilesTabControl.Controls.Add(this.profilePageTemplatesTab);
+            this.profilesTabControl.Controls.Add(this.profileFormFieldsTab);
+            this.profilesTabControl.Controls.Add(this.profileGridColumnTypesTab);
             this.profilesTabControl.Location = new Point(0, 35);
             this.profilesTabControl.Name = "profilesTabControl";
             this.profilesTabControl.Size = new Size(960, 520);
             this.profileGeneralTab.Controls.Add(this.profileNameLabel);
             this.profileGeneralTab.Controls.Add(this.profileNameBox);
-            this.profileGeneralTab.Controls.Add(this.profileLabel2);
-            this.profileGeneralTab.Controls.Add(this.profileTextBox2);
-            this.profileGeneralTab.Controls.Add(this.profileLabel3);
-            this.profileGeneralTab.Controls.Add(this.profileTextBox3);
+            this.profileGeneralTab.Controls.Add(this.profileBasePathLabel);
+            this.profileGeneralTab.Controls.Add(this.profileBasePathBox);
+            this.profileGeneralTab.Controls.Add(this.profileDescriptionLabel);
+            this.profileGeneralTab.Controls.Add(this.profileDescriptionBox);
             this.profileGeneralTab.Name = "profileGeneralTab";
             this.profileGeneralTab.Text = "General";
             this.profileNameLabel.Location = new Point(10, 15);
@@ -339,31 +339,31 @@ namespace a
             this.profileNameBox.Location = new Point(170, 12);
             this.profileNameBox.Name = "profileNameBox";
             this.profileNameBox.Size = new Size(500, 24);
-            this.profileLabel2.Location = new Point(10, 55);
-            this.profileLabel2.Name = "profileLabel2";
-            this.profileLabel2.Size = new Size(150, 20);
-            this.profileLabel2.Text = "Base path";
-            this.profileTextBox2.Location = new Point(170, 52);
-            this.profileTextBox2.Name = "profileTextBox2";
-            this.profileTextBox2.Size = new Size(500, 24);
-            this.profileLabel3.Location = new Point(10, 95);
-            this.profileLabel3.Name = "profileLabel3";
-            this.profileLabel3.Size = new Size(150, 20);
-            this.profileLabel3.Text = "Description";
-            this.profileTextBox3.Location = new Point(170, 92);
-            this.profileTextBox3.Multiline = true;
-            this.profileTextBox3.Name = "profileTextBox3";
-            this.profileTextBox3.Size = new Size(500, 120);
-            this.profileTab2.Controls.Add(this.profileWrapperLabel);
-            this.profileTab2.Controls.Add(this.profileWrapperBox);
-            this.profileTab2.Controls.Add(this.profileClearLabel);
-            this.profileTab2.Controls.Add(this.profileClearBox);
-            this.profileTab2.Controls.Add(this.profileGridLabel);
-            this.profileTab2.Controls.Add(this.profileGridBox);
-            this.profileTab2.Controls.Add(this.profileCodeLabel);
-            this.profileTab2.Controls.Add(this.profileCodeBox);
-            this.profileTab2.Name = "profileTab2";
-            this.profileTab2.Text = "Templates";
+            this.profileBasePathLabel.Location = new Point(10, 55);
+            this.profileBasePathLabel.Name = "profileBasePathLabel";
+            this.profileBasePathLabel.Size = new Size(150, 20);
+            this.profileBasePathLabel.Text = "Base path";
+            this.profileBasePathBox.Location = new Point(170, 52);
+            this.profileBasePathBox.Name = "profileBasePathBox";
+            this.profileBasePathBox.Size = new Size(500, 24);
+            this.profileDescriptionLabel.Location = new Point(10, 95);
+            this.profileDescriptionLabel.Name = "profileDescriptionLabel";
+            this.profileDescriptionLabel.Size = new Size(150, 20);
+            this.profileDescriptionLabel.Text = "Description";
+            this.profileDescriptionBox.Location = new Point(170, 92);
+            this.profileDescriptionBox.Multiline = true;
+            this.profileDescriptionBox.Name = "profileDescriptionBox";
+            this.profileDescriptionBox.Size = new Size(500, 120);
+            this.profileTemplatesTab.Controls.Add(this.profileWrapperLabel);
+            this.profileTemplatesTab.Controls.Add(this.profileWrapperBox);
+            this.profileTemplatesTab.Controls.Add(this.profileClearLabel);
+            this.profileTemplatesTab.Controls.Add(this.profileClearBox);
+            this.profileTemplatesTab.Controls.Add(this.profileGridLabel);
+            this.profileTemplatesTab.Controls.Add(this.profileGridBox);
+            this.profileTemplatesTab.Controls.Add(this.profileCodeLabel);
+            this.profileTemplatesTab.Controls.Add(this.profileCodeBox);
+            this.profileTemplatesTab.Name = "profileTemplatesTab";
+            this.profileTemplatesTab.Text = "Templates";
             this.profileWrapperLabel.Location = new Point(10, 8);
             this.profileWrapperLabel.Name = "profileWrapperLabel";
             this.profileWrapperLabel.Size = new Size(460, 20);
@@ -400,19 +400,19 @@ namespace a
             this.profileCodeBox.ScrollBars = ScrollBars.Vertical;
             this.profileCodeBox.Name = "profileCodeBox";
             this.profileCodeBox.Size = new Size(460, 210);
-            this.profileTab3.Controls.Add(this.profileGrid);
-            this.profileTab3.Name = "profileTab3";
-            this.profileTab3.Text = "Page templates";
-            this.profileGrid.Columns.AddRange(new DataGridViewColumn[] {
+            this.profilePageTemplatesTab.Controls.Add(this.profilePageTemplatesGrid);
+            this.profilePageTemplatesTab.Name = "profilePageTemplatesTab";
+            this.profilePageTemplatesTab.Text = "Page templates";
+            this.profilePageTemplatesGrid.Columns.AddRange(new DataGridViewColumn[] {
                 new DataGridViewTextBoxColumn() { HeaderText = "ID", Name = "tbId", Visible = false },
                 new DataGridViewTextBoxColumn() { HeaderText = "Title *", Name = "tbTitle", Width = 200 },
                 new DataGridViewTextBoxColumn() { HeaderText = "Template", Name = "tbTemplate", AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill } });
-            this.profileGrid.Dock = DockStyle.Fill;
-            this.profileGrid.Name = "profileGrid";
-            this.profileGrid.MouseClick += new MouseEventHandler(this.OnExtendedEditorMouseDown);
-            this.profileTab4.Controls.Add(this.profileFormFieldsGrid);
-            this.profileTab4.Name = "profileTab4";
-            this.profileTab4.Text = "Form fields";
+            this.profilePageTemplatesGrid.Dock = DockStyle.Fill;
+            this.profilePageTemplatesGrid.Name = "profilePageTemplatesGrid";
+            this.profilePageTemplatesGrid.MouseClick += new MouseEventHandler(this.OnExtendedEditorMouseDown);
+            this.profileFormFieldsTab.Controls.Add(this.profileFormFieldsGrid);
+            this.profileFormFieldsTab.Name = "profileFormFieldsTab";
+            this.profileFormFieldsTab.Text = "Form fields";
             this.profileFormFieldsGrid.Columns.AddRange(new DataGridViewColumn[] {
                 new DataGridViewTextBoxColumn() { HeaderText = "ID", Name = "tbId", Visible = false },
                 new DataGridViewTextBoxColumn() { HeaderText = "Title *", Name = "tbTitle" },
@@ -425,9 +425,9 @@ namespace a
             this.profileFormFieldsGrid.Dock = DockStyle.Fill;
             this.profileFormFieldsGrid.Name = "profileFormFieldsGrid";
             this.profileFormFieldsGrid.MouseClick += new MouseEventHandler(this.OnExtendedEditorMouseDown);
-            this.profileTab5.Controls.Add(this.profileGridColumnTypesGrid);
-            this.profileTab5.Name = "profileTab5";
-            this.profileTab5.Text = "Grid column types";
+            this.profileGridColumnTypesTab.Controls.Add(this.profileGridColumnTypesGrid);
+            this.profileGridColumnTypesTab.Name = "profileGridColumnTypesTab";
+            this.profileGridColumnTypesTab.Text = "Grid column types";
             this.profileGridColumnTypesGrid.Columns.AddRange(new DataGridViewColumn[] {
                 new DataGridViewTextBoxColumn() { HeaderText = "ID", Name = "tbId", Visible = false },
                 new DataGridViewTextBoxColumn() { HeaderText = "Title *", Name = "tbTitle", Width = 200 },
@@ -740,7 +740,7 @@ namespace a
             this.pagesPanel.Controls.Add(this.pageGrid);
             this.pagesPanel.Controls.Add(this.pagesHintLabel);
             this.pagesPanel.Controls.Add(this.addPageButton);
-            this.pagesPanel.Controls.Add(this.pagesLink2);
+            this.pagesPanel.Controls.Add(this.closePagesLink);
             this.pagesPanel.Location = new Point(20, 45);
             this.pagesPanel.Name = "pagesPanel";
             this.pagesPanel.Size = new Size(960, 600);
@@ -761,19 +761,19 @@ namespace a
             this.addPageButton.Size = new Size(120, 28);
             this.addPageButton.Text = "Save pages";
             this.addPageButton.Click += new System.EventHandler(this.SavePages);
-            this.pagesLink2.Location = new Point(140, 565);
-            this.pagesLink2.Name = "pagesLink2";
-            this.pagesLink2.Size = new Size(120, 28);
-            this.pagesLink2.Text = "Close";
-            this.pagesLink2.Click += new System.EventHandler(this.CloseButton_Click);
+            this.closePagesLink.Location = new Point(140, 565);
+            this.closePagesLink.Name = "closePagesLink";
+            this.closePagesLink.Size = new Size(120, 28);
+            this.closePagesLink.Text = "Close";
+            this.closePagesLink.Click += new System.EventHandler(this.CloseButton_Click);
             //
             // settingsPanel
             //
             this.settingsPanel.Controls.Add(this.settingsTrayLabel);
             this.settingsPanel.Controls.Add(this.minimizeToTrayCheckBox);
             this.settingsPanel.Controls.Add(this.settingsSaveTile);
-            this.settingsPanel.Controls.Add(this.settingsLink1);
-            this.settingsPanel.Controls.Add(this.settingsLink2);
+            this.settingsPanel.Controls.Add(this.importProfilesLink);
+            this.settingsPanel.Controls.Add(this.exportProfilesLink);
             this.settingsPanel.Location = new Point(20, 45);
             this.settingsPanel.Name = "settingsPanel";
             this.settingsPanel.Size = new Size(960, 600);
@@ -784,16 +784,16 @@ namespace a
             this.minimizeToTrayCheckBox.Location = new Point(310, 10);
             this.minimizeToTrayCheckBox.Name = "minimizeToTrayCheckBox";
             this.minimizeToTrayCheckBox.Size = new Size(20, 20);
-            this.settingsLink1.Location = new Point(0, 50);
-            this.settingsLink1.Name = "settingsLink1";
-            this.settingsLink1.Size = new Size(300, 20);
-            this.settingsLink1.Text = "Import profiles";
-            this.settingsLink1.LinkClicked += new LinkLabelLinkClickedEventHandler(this.ImportProfilesLinkClicked);
-            this.settingsLink2.Location = new Point(0, 80);
-            this.settingsLink2.Name = "settingsLink2";
-            this.settingsLink2.Size = new Size(300, 20);
-            this.settingsLink2.Text = "Export all profiles";
-            this.settingsLink2.LinkClicked += new LinkLabelLinkClickedEventHandler(this.ExportProfilesLinkClicked);
+            this.importProfilesLink.Location = new Point(0, 50);
+            this.importProfilesLink.Name = "importProfilesLink";
+            this.importProfilesLink.Size = new Size(300, 20);
+            this.importProfilesLink.Text = "Import profiles";
+            this.importProfilesLink.LinkClicked += new LinkLabelLinkClickedEventHandler(this.ImportProfilesLinkClicked);
+            this.exportProfilesLink.Location = new Point(0, 80);
+            this.exportProfilesLink.Name = "exportProfilesLink";
+            this.exportProfilesLink.Size = new Size(300, 20);
+            this.exportProfilesLink.Text = "Export all profiles";
+            this.exportProfilesLink.LinkClicked += new LinkLabelLinkClickedEventHandler(this.ExportProfilesLinkClicked);
             this.settingsSaveTile.Location = new Point(0, 130);
             this.settingsSaveTile.Name = "settingsSaveTile";
             this.settingsSaveTile.Size = new Size(150, 90);
@@ -802,15 +802,15 @@ namespace a
             //
             // aboutPanel
             //
-            this.aboutPanel.Controls.Add(this.aboutLabel2);
+            this.aboutPanel.Controls.Add(this.timeSavedLabel);
             this.aboutPanel.Controls.Add(this.aboutLink);
             this.aboutPanel.Controls.Add(this.donateLink);
             this.aboutPanel.Location = new Point(20, 45);
             this.aboutPanel.Name = "aboutPanel";
             this.aboutPanel.Size = new Size(960, 600);
-            this.aboutLabel2.Location = new Point(0, 60);
-            this.aboutLabel2.Name = "aboutLabel2";
-            this.aboutLabel2.Size = new Size(900, 20);
+            this.timeSavedLabel.Location = new Point(0, 60);
+            this.timeSavedLabel.Name = "timeSavedLabel";
+            this.timeSavedLabel.Size = new Size(900, 20);
             this.aboutLink.Location = new Point(0, 100);
             this.aboutLink.Name = "aboutLink";
             this.aboutLink.Size = new Size(200, 20);

@@ -69,13 +69,13 @@ namespace a
         private MetroButton saveProfileButton;
         private MetroLabel profileNameLabel;
         private MetroTextBox profileNameBox;
-        private MetroLabel profileLabel2;
-        private MetroTextBox profileTextBox2;
-        private MetroTabPage profileTab2;
-        private MetroLabel profileLabel3;
-        private MetroTextBox profileTextBox3;
-        private MetroTabPage profileTab3;
-        private DataGridView profileGrid;
+        private MetroLabel profileBasePathLabel;
+        private MetroTextBox profileBasePathBox;
+        private MetroTabPage profileTemplatesTab;
+        private MetroLabel profileDescriptionLabel;
+        private MetroTextBox profileDescriptionBox;
+        private MetroTabPage profilePageTemplatesTab;
+        private DataGridView profilePageTemplatesGrid;
         private MetroLabel profileSelectLabel;
         private MetroComboBox profileEditCombo;
         private LinkLabel profileLink;
@@ -92,7 +92,7 @@ namespace a
         private MetroTextBox formOutputBox;
         private MetroPanel aboutPanel;
         private MetroLabel aboutLabel1;
-        private MetroLabel aboutLabel2;
+        private MetroLabel timeSavedLabel;
         private MetroLabel aboutLabel3;
         private MetroLabel aboutLabel4;
         private MetroLabel aboutLabel5;
@@ -185,8 +185,8 @@ namespace a
         private MetroLabel settingsLabel3;
         private MetroLabel gridHintLabel;
         private MetroLabel formHintLabel;
-        private LinkLabel settingsLink1;
-        private LinkLabel settingsLink2;
+        private LinkLabel importProfilesLink;
+        private LinkLabel exportProfilesLink;
         private MetroTabPage settingsPathsTab;
         private MetroLabel settingsLabel4;
         private MetroLabel settingsLabel5;
@@ -213,7 +213,7 @@ namespace a
         private DataGridView pageFilesGrid;
         private MetroLink pagesLink1;
         private MetroLabel pagesLabel1;
-        private MetroLink pagesLink2;
+        private MetroLink closePagesLink;
         private MetroLabel pagesLabel2;
 
         public MainForm()
@@ -434,7 +434,7 @@ namespace a
                     break;
                 case Panel.About:
                     SetHeader("About TimeBender", "General information about this software", true, false);
-                    aboutLabel2.Text = string.Format("Time saved so far: {0} minutes", Database.Data.GetSecondsSaved() / 60);
+                    timeSavedLabel.Text = string.Format("Time saved so far: {0} minutes", Database.Data.GetSecondsSaved() / 60);
                     aboutPanel.Visible = true;
                     break;
                 case Panel.Pages:
@@ -795,17 +795,17 @@ namespace a
             Profile profile = ProfileDataAccess.Data.GetProfile(profileId);
 
             profileNameBox.Text = profile.Title;
-            profileTextBox2.Text = profile.BasePath;
-            profileTextBox3.Text = profile.Description;
+            profileBasePathBox.Text = profile.BasePath;
+            profileDescriptionBox.Text = profile.Description;
             profileWrapperBox.Text = profile.WrapperHTML;
             profileClearBox.Text = profile.ClearHTML;
             profileGridBox.Text = profile.GridHTML;
             profileCodeBox.Text = profile.CodeTemplate;
 
-            profileGrid.Rows.Clear();
+            profilePageTemplatesGrid.Rows.Clear();
             foreach (PageTemplate template in ProfileDataAccess.Data.GetPageTemplates(profileId))
             {
-                profileGrid.Rows.Add(template.PageTemplateId, template.Title, template.Template);
+                profilePageTemplatesGrid.Rows.Add(template.PageTemplateId, template.Title, template.Template);
             }
 
             profileFormFieldsGrid.Rows.Clear();
@@ -838,15 +838,15 @@ namespace a
             {
                 ProfileId = Convert.ToInt32(profileEditCombo.SelectedValue),
                 Title = profileNameBox.Text,
-                BasePath = profileTextBox2.Text,
-                Description = profileTextBox3.Text,
+                BasePath = profileBasePathBox.Text,
+                Description = profileDescriptionBox.Text,
                 WrapperHTML = profileWrapperBox.Text,
                 ClearHTML = profileClearBox.Text,
                 GridHTML = profileGridBox.Text,
                 CodeTemplate = profileCodeBox.Text
             };
             int profileId = ProfileDataAccess.Data.SetProfile(profile);
-            ProfileDataAccess.Data.SetPageTemplatesFromGrid(profileGrid, profileId);
+            ProfileDataAccess.Data.SetPageTemplatesFromGrid(profilePageTemplatesGrid, profileId);
             ProfileDataAccess.Data.SetFormFieldsFromGrid(profileFormFieldsGrid, profileId);
             ProfileDataAccess.Data.SetGridColumnTypesFromGrid(profileGridColumnTypesGrid, profileId);
 
