@@ -279,7 +279,7 @@ namespace a
                 string colHTML = m.ToString();
                 string cid = GridCellDataAccess.Data.GetGridCellValue(row.Cells["tbId"]);
                 string clabel = GridCellDataAccess.Data.GetGridCellValue(row.Cells["tbLabel"]);
-                string rcoltype = GridCellDataAccess.Data.GetGridCellValue(row.Cells["ddlGridColumn"]);
+                string gridColumnTypeId = GridCellDataAccess.Data.GetGridCellValue(row.Cells["ddlGridColumn"]);
                 #region check if include?
                 bool doInclude = true;
                 if (row.Cells["cbInclude"].EditedFormattedValue != null)
@@ -294,7 +294,7 @@ namespace a
                 { 
                     // The column template goes in first so that any {{id}}, {{label}} or {{count}}
                     // inside it is filled by the replacements below.
-                    string parsedGridColumn = string.Format("{0}", GetGridColumnId(rcoltype));
+                    string parsedGridColumn = string.Format("{0}", GetGridColumnTemplate(gridColumnTypeId));
 
                     if (colHTML.Contains("{{grid-column}}"))
                     {
@@ -443,8 +443,8 @@ namespace a
 
             gridTemplateBox.Text = pData.GridHTML;
 
-            // The hidden first column holds the type ID that GetGridColumnId compares against, and
-            // the third holds the template it returns.
+            // The hidden first column holds the type ID that GetGridColumnTemplate compares
+            // against, and the third holds the template it returns.
             DataGridViewTextBoxColumn gb_c1 = new DataGridViewTextBoxColumn()
             {
                 HeaderText = "ID",
@@ -489,7 +489,7 @@ namespace a
 
             UseOutput(gridBuilderCombo, BuilderConstants.BuilderType.GridBuilder);
         }
-        string GetGridColumnId(string ColID)
+        string GetGridColumnTemplate(string gridColumnTypeId)
         {
             string val = string.Empty;
             foreach (DataGridViewRow row in gridColumnTypesGrid.Rows)
@@ -497,7 +497,7 @@ namespace a
                 // The hidden ID column is compared as text with the combo value. If several rows
                 // match, the last one wins. With no match the result is empty, so the placeholder
                 // is removed.
-                if (row.Cells[0].Value.ToString() == ColID)
+                if (row.Cells[0].Value.ToString() == gridColumnTypeId)
                 {
                     val = row.Cells[2].Value.ToString();
                 }
@@ -619,12 +619,12 @@ namespace a
             foreach (DataGridViewRow row in codeBuilderGrid.Rows)
             {
                 string colHTML = m.ToString();
-                string rcid = GridCellDataAccess.Data.GetGridCellValue(row.Cells["tbId"]);
-                string rftype = GridCellDataAccess.Data.GetGridCellValue(row.Cells["ddlFormField"]);
+                string columnId = GridCellDataAccess.Data.GetGridCellValue(row.Cells["tbId"]);
+                string formFieldId = GridCellDataAccess.Data.GetGridCellValue(row.Cells["ddlFormField"]);
                 // Prefix and suffix are looked up for every row, including rows that are later
                 // left out.
-                string beforeField = GetFieldPrefix(rftype, formFieldsGrid);
-                string afterField = GetFieldSuffix(rftype, formFieldsGrid);
+                string beforeField = GetFieldPrefix(formFieldId, formFieldsGrid);
+                string afterField = GetFieldSuffix(formFieldId, formFieldsGrid);
                 #region check if include?
                 bool doInclude = true;
                 if (row.Cells["cbInclude"].EditedFormattedValue != null)
@@ -640,8 +640,8 @@ namespace a
                     // Templates are inserted before {{id}}, {{count}}, {{prefix}} and {{suffix}}
                     // are replaced, so those placeholders can appear inside a form field's
                     // templates.
-                    string parsedGetTemplate =  string.Format("{0}", GetFormFieldGetTemplate(rftype));
-                    string parsedSetTemplate =  string.Format("{0}", GetFormFieldSetTemplate(rftype));
+                    string parsedGetTemplate =  string.Format("{0}", GetFormFieldGetTemplate(formFieldId));
+                    string parsedSetTemplate =  string.Format("{0}", GetFormFieldSetTemplate(formFieldId));
 
                     if (colHTML.Contains("{{get-template}}"))
                     {
@@ -653,7 +653,7 @@ namespace a
                     }
                     if (colHTML.Contains("{{id}}"))
                     {
-                        colHTML = colHTML.Replace("{{id}}", rcid);
+                        colHTML = colHTML.Replace("{{id}}", columnId);
                     }
                     if (colHTML.Contains("{{count}}"))
                     {
@@ -865,24 +865,24 @@ namespace a
 
             UseOutput(codeBuilderCombo, BuilderConstants.BuilderType.CodeBuilder);
         }
-        string GetFormFieldGetTemplate(string ColID)
+        string GetFormFieldGetTemplate(string formFieldId)
         {
             string val = string.Empty;
             foreach (DataGridViewRow row in formFieldsGrid.Rows)
             {
-                if (row.Cells["tbId"].Value.ToString() == ColID)
+                if (row.Cells["tbId"].Value.ToString() == formFieldId)
                 {
                     val = row.Cells["tbGetTemplate"].Value.ToString();
                 }
             }
             return val;
         }
-        string GetFormFieldSetTemplate(string ColID)
+        string GetFormFieldSetTemplate(string formFieldId)
         {
             string val = string.Empty;
             foreach (DataGridViewRow row in formFieldsGrid.Rows)
             {
-                if (row.Cells["tbId"].Value.ToString() == ColID)
+                if (row.Cells["tbId"].Value.ToString() == formFieldId)
                 {
                     val = row.Cells["tbSetTemplate"].Value.ToString();
                 }
@@ -943,13 +943,12 @@ namespace a
         {
             OpenTextEditor(GridCellDataAccess.Data.GetGridCellValue(activeCell), BuilderConstants.TextEditorType.CellContent);
         }
-        void OpenTextEditor(string val_in, BuilderConstants.TextEditorType type_in)
+        void OpenTextEditor(string text, BuilderConstants.TextEditorType type)
         {
             // The current titles are saved before the notification replaces them, so
             // ApplyExtendedEditor can restore them.
             savedFormTitle = this.Text;
             savedEditorTitle = EditorTitleLabel.Text;
-            BuilderConstants.TextEditorType type = type_in;
             switch (type)
             {
                 case BuilderConstants.TextEditorType.CellContent:
@@ -964,7 +963,7 @@ namespace a
             }
             extendedEditorPanel.Visible = true;
             // The panel is shown before its text is filled.
-            extendedEditorBox.Text = val_in;
+            extendedEditorBox.Text = text;
         }
         #endregion
 

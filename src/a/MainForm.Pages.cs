@@ -13,8 +13,8 @@ namespace a
 {
     public partial class MainForm : MetroForm
     {
-        // Builds the grid display
-        private void BuildGrid()
+        // Builds the pages grid from the session's pages
+        private void LoadPages()
         {
             // Rows are cleared before columns because the rows depend on the column set; the grid
             // is rebuilt from scratch on every call.

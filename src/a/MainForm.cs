@@ -441,7 +441,7 @@ namespace a
                     // Pages need a profile but no columns, so only the profile check is requested.
                     if (ValidateBuilderAction(true, false) == BuilderActionErrors.None)
                     {
-                        BuildGrid();
+                        LoadPages();
                         SetHeader("Pages at the speed of light", "TimeBender can bake your builder results straight into pages", true, false);
                         pagesPanel.Visible = true;
                     }

@@ -10,11 +10,11 @@ namespace App.ProfileData {
         /// Builds the page list from the DataGridView of pages
         /// </summary>
         /// <param name="currentPages"></param>
-        /// <param name="DataGridView"></param>
+        /// <param name="grid"></param>
         /// <returns></returns>
-        public static List<Page> UpdatePages(List<Page> currentPages, DataGridView DataGridView, int gridType)
+        public static List<Page> UpdatePages(List<Page> currentPages, DataGridView grid, int profileId)
         {
-            foreach (DataGridViewRow row in DataGridView.Rows)
+            foreach (DataGridViewRow row in grid.Rows)
             {
                 string title = GridCellDataAccess.Data.GetGridCellValue(row.Cells["tbTitle"]);
                 string label = GridCellDataAccess.Data.GetGridCellValue(row.Cells["tbLabel"]);

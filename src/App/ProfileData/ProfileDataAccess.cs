@@ -118,8 +118,8 @@ namespace App.ProfileData
                     {
                         // A blank id cell converts to 0, which never equals a stored id, so new
                         // rows never protect a stored row from deletion.
-                        int formFieldId = Convert.ToInt32(grid.Rows[i].Cells[0].Value);
-                        if (gridColumnType.GridColumnTypeId == formFieldId)
+                        int gridColumnTypeId = Convert.ToInt32(grid.Rows[i].Cells[0].Value);
+                        if (gridColumnType.GridColumnTypeId == gridColumnTypeId)
                         {
                             needsToGo = false;
                         }

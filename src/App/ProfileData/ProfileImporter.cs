@@ -79,30 +79,30 @@ namespace App.ProfileData {
 
                 // Every profile is parsed before anything is stored, so a malformed file stores
                 // nothing.
-                foreach (Profile export in importProfiles)
+                foreach (Profile importProfile in importProfiles)
                 {
                     // SetProfile gives the new id; children are stored only when it is positive,
                     // each stamped with that id first.
-                    int profileId = ProfileDataAccess.Data.SetProfile(export);
+                    int profileId = ProfileDataAccess.Data.SetProfile(importProfile);
                     if (profileId > 0)
                     {
-                        foreach (PageTemplate pageTemp in export.pageTemplates)
+                        foreach (PageTemplate pageTemp in importProfile.pageTemplates)
                         {
                             pageTemp.ProfileId = profileId;
                         }
-                        ProfileDataAccess.Data.SetPageTemplatesFromCollection(export.pageTemplates);
+                        ProfileDataAccess.Data.SetPageTemplatesFromCollection(importProfile.pageTemplates);
 
-                        foreach (FormField field in export.formFields)
+                        foreach (FormField field in importProfile.formFields)
                         {
                             field.ProfileId = profileId;
                         }
-                        ProfileDataAccess.Data.SetFormFieldsFromCollection(export.formFields);
+                        ProfileDataAccess.Data.SetFormFieldsFromCollection(importProfile.formFields);
 
-                        foreach (GridColumnType type in export.gridColumnTypes)
+                        foreach (GridColumnType type in importProfile.gridColumnTypes)
                         {
                             type.ProfileId = profileId;
                         }
-                        ProfileDataAccess.Data.SetGridColumnTypesFromCollection(export.gridColumnTypes);
+                        ProfileDataAccess.Data.SetGridColumnTypesFromCollection(importProfile.gridColumnTypes);
                     }
                 }
 
