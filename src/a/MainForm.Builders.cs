@@ -121,14 +121,14 @@ namespace a
 			Point currentPoint = this.PointToClient(System.Windows.Forms.Cursor.Position);
 			// These are form client coordinates. The grid scrolls down at Y of 363 or more and up
 			// at Y of 242 or less, with no scrolling in between.
-			if (currentPoint.Y >= (Convert.ToInt32(upperPoint.Y) + 83))
+			if (currentPoint.Y >= (upperPoint.Y + 83))
 			{
 				if (dgv.FirstDisplayedScrollingRowIndex < dgv.Rows.Count)
 				{
 					dgv.FirstDisplayedScrollingRowIndex = dgv.FirstDisplayedScrollingRowIndex + 1;
 				}
 			}
-			else if (currentPoint.Y <= (Convert.ToInt32(upperPoint.Y) - 38))
+			else if (currentPoint.Y <= (upperPoint.Y - 38))
 			{
 				if (dgv.FirstDisplayedScrollingRowIndex > 0)
 				{
@@ -294,7 +294,7 @@ namespace a
                 { 
                     // The column template goes in first so that any {{id}}, {{label}} or {{count}}
                     // inside it is filled by the replacements below.
-                    string parsedGridColumn = string.Format("{0}", GetGridColumnTemplate(gridColumnTypeId));
+                    string parsedGridColumn = GetGridColumnTemplate(gridColumnTypeId);
 
                     if (colHTML.Contains("{{grid-column}}"))
                     {
@@ -640,8 +640,8 @@ namespace a
                     // Templates are inserted before {{id}}, {{count}}, {{prefix}} and {{suffix}}
                     // are replaced, so those placeholders can appear inside a form field's
                     // templates.
-                    string parsedGetTemplate =  string.Format("{0}", GetFormFieldGetTemplate(formFieldId));
-                    string parsedSetTemplate =  string.Format("{0}", GetFormFieldSetTemplate(formFieldId));
+                    string parsedGetTemplate = GetFormFieldGetTemplate(formFieldId);
+                    string parsedSetTemplate = GetFormFieldSetTemplate(formFieldId);
 
                     if (colHTML.Contains("{{get-template}}"))
                     {

@@ -122,9 +122,8 @@ namespace a
         }
 
         // Returns the generated output for the given page
-        private string GetPageOutput(int selectedPageId)
+        private string GetPageOutput(int pageId)
         {
-            int pageId = selectedPageId;
             string result = string.Empty;
             // An id not found in the loaded pages gives an empty string rather than an error.
             Page page = pages.FirstOrDefault(x => x.Id == pageId);

@@ -320,8 +320,7 @@ namespace a
                 case Panel.Home:
                     // The header text depends only on whether any columns have been pasted, not on
                     // the selected profile.
-                    int iCount = sourceLines.Count;
-                    if (iCount.Equals(0))
+                    if (sourceLines.Count.Equals(0))
                     {
                         SetHeader("Welcome to TimeBender", "Let's start by adding some columns", false, true);
                     }
@@ -343,11 +342,10 @@ namespace a
                 case Panel.GridBuilder:
                     if (ValidateBuilderAction(true, true) == BuilderActionErrors.None)
                     {
-                        int gridPageCount = pages.Count;
                         // The no-pages prompt is shown at most once per session, because the flag
                         // is cleared before asking, whatever the answer and whichever builder
                         // asked.
-                        if (gridPageCount.Equals(0) && WarnIfNoPages)
+                        if (pages.Count.Equals(0) && WarnIfNoPages)
                         {
                             //no pages have been added
                             WarnIfNoPages = false;
@@ -376,8 +374,7 @@ namespace a
                 case Panel.FormBuilder:
                     if (ValidateBuilderAction(true, true) == BuilderActionErrors.None)
                     {
-                        int formPageCount = pages.Count;
-                        if (formPageCount.Equals(0) && WarnIfNoPages)
+                        if (pages.Count.Equals(0) && WarnIfNoPages)
                         {
                             //no pages have been added
                             WarnIfNoPages = false;
@@ -404,8 +401,7 @@ namespace a
                 case Panel.CodeBuilder:
                     if (ValidateBuilderAction(true, true) == BuilderActionErrors.None)
                     {
-                        int codePageCount = pages.Count;
-                        if (codePageCount.Equals(0) && WarnIfNoPages)
+                        if (pages.Count.Equals(0) && WarnIfNoPages)
                         {
                             //no pages have been added
                             WarnIfNoPages = false;
@@ -671,8 +667,7 @@ namespace a
             if (checkProfile)
             {
                 //validate profile
-                var iProfile = Convert.ToInt32(profileSelector.SelectedValue);
-                if (iProfile.Equals(0))
+                if (Convert.ToInt32(profileSelector.SelectedValue).Equals(0))
                 {
                     validProfile = false; //fail
                 }
@@ -681,8 +676,7 @@ namespace a
             if (checkColumns)
             {
                 //validate db columns
-                int columnCount = sourceLines.Count;
-                if (columnCount.Equals(0))
+                if (sourceLines.Count.Equals(0))
                 {
                     validDbColumns = false; //fail
                 }
@@ -1083,7 +1077,7 @@ namespace a
 
                     // The field-type template is filled in separately and then put into the row
                     // template at {{form-field}}.
-                    string formField = string.Format("{0}", GetFormFieldTemplate(cbValue_field, formFieldTypesGrid));
+                    string formField = GetFormFieldTemplate(cbValue_field, formFieldTypesGrid);
 
                     if (formField.Contains("{{id}}")) { formField = formField.Replace("{{id}}", cbValue_id); }
                     if (formField.Contains("{{label}}")) formField = formField.Replace("{{label}}", cbValue_label);
@@ -1097,17 +1091,15 @@ namespace a
                     if (gridTemplate.Contains("{{form-field}}"))
                     {
                         gridTemplate = gridTemplate.Replace("{{form-field}}", formField);
-                        s.Append(string.Format("{0}", gridTemplate));
+                        s.Append(gridTemplate);
                     }
 
                     //add the template that clears form values
                     if (formTemplate_clearOnSubmit)
                     {
-                        string clearOnSubmitFormat = clearFormatBox.Text;
-
                         // The clear-on-submit text is added as it stands, with no placeholder
                         // replacement, once for each included row that asks for it.
-                        s.Append(string.Format("{0}{1}", clearOnSubmitFormat, string.Empty));
+                        s.Append(clearFormatBox.Text);
                     }
                     formIndex++;
                 }

@@ -213,9 +213,7 @@ namespace App.ProfileData
                             cmd.Parameters.Add("suffix", DbType.String).Value = formField.Suffix;
                             cmd.Parameters.Add("gettemplate", DbType.String).Value = formField.GetTemplate;
                             cmd.Parameters.Add("settemplate", DbType.String).Value = formField.SetTemplate;
-                            // IsDefaultField goes through Convert.ToBoolean before being stored as
-                            // an integer.
-                            cmd.Parameters.Add("isdefaultfield", DbType.Int32).Value = TimeBender.Helpers.GetIntFromBoolean(Convert.ToBoolean(formField.IsDefaultField));
+                            cmd.Parameters.Add("isdefaultfield", DbType.Int32).Value = TimeBender.Helpers.GetIntFromBoolean(formField.IsDefaultField);
                             cmd.Parameters.Add("formfieldid", DbType.Int32).Value = formField.FormFieldId;
                             cmd.Parameters.Add("profileid", DbType.Int32).Value = formField.ProfileId;
 
