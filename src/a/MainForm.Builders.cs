@@ -445,30 +445,30 @@ namespace a
 
             // The hidden first column holds the type ID that GetGridColumnTemplate compares
             // against, and the third holds the template it returns.
-            DataGridViewTextBoxColumn gb_c1 = new DataGridViewTextBoxColumn()
+            DataGridViewTextBoxColumn tbId = new DataGridViewTextBoxColumn()
             {
                 HeaderText = "ID",
                 Name = "tbId",
                 Visible = false
             };
-            gridColumnTypesGrid.Columns.Add(gb_c1);
+            gridColumnTypesGrid.Columns.Add(tbId);
 
-            DataGridViewTextBoxColumn gb_c2 = new DataGridViewTextBoxColumn()
+            DataGridViewTextBoxColumn tbGridColumn = new DataGridViewTextBoxColumn()
             {
                 HeaderText = "Grid column",
                 Name = "tbGridColumn",
                 ReadOnly = true
             };
-            gb_c2.DefaultCellStyle.ForeColor = Color.FromArgb(153, 153, 153);
-            gridColumnTypesGrid.Columns.Add(gb_c2);
+            tbGridColumn.DefaultCellStyle.ForeColor = Color.FromArgb(153, 153, 153);
+            gridColumnTypesGrid.Columns.Add(tbGridColumn);
 
-            DataGridViewTextBoxColumn gb_c3 = new DataGridViewTextBoxColumn()
+            DataGridViewTextBoxColumn tbTemplate = new DataGridViewTextBoxColumn()
             {
                 HeaderText = "Template",
                 Name = "tbTemplate",
                 MinimumWidth = 500
             };
-            gridColumnTypesGrid.Columns.Add(gb_c3);
+            gridColumnTypesGrid.Columns.Add(tbTemplate);
 
             List<Models.GridColumnType> gridColumns = ProfileDataAccess.Data.GetGridColumnTypes(ProfileId);
 
@@ -743,12 +743,12 @@ namespace a
                 DataGridViewComboBoxColumn ddlFormField = GetFormFieldColumn();
                 codeBuilderGrid.Columns.Add(ddlFormField);
 
-                DataGridViewCheckBoxColumn cbxFieldPk = new DataGridViewCheckBoxColumn()
+                DataGridViewCheckBoxColumn cbIsPrimaryKey = new DataGridViewCheckBoxColumn()
                                               {
                                                   HeaderText = "Primary key column?",
                                                   Name = "cbIsPrimaryKey"
                                               };
-                codeBuilderGrid.Columns.Add(cbxFieldPk);
+                codeBuilderGrid.Columns.Add(cbIsPrimaryKey);
 
                 DataGridViewCheckBoxColumn cbInclude = new DataGridViewCheckBoxColumn()
                                               {
@@ -796,55 +796,55 @@ namespace a
 
             // The hidden ID column is the key that the template and prefix lookups compare
             // against.
-            DataGridViewTextBoxColumn ff_c1 = new DataGridViewTextBoxColumn()
+            DataGridViewTextBoxColumn tbId = new DataGridViewTextBoxColumn()
             {
                 HeaderText = "ID",
                 Name = "tbId",
                 Visible = false
             };
-            formFieldsGrid.Columns.Add(ff_c1);
+            formFieldsGrid.Columns.Add(tbId);
 
-            DataGridViewTextBoxColumn ff_c2 = new DataGridViewTextBoxColumn()
+            DataGridViewTextBoxColumn tbFormElement = new DataGridViewTextBoxColumn()
             {
                 HeaderText = "Form field",
                 Name = "tbFormElement",
                 ReadOnly = true,
                 MinimumWidth = 130
             };
-            ff_c2.DefaultCellStyle.ForeColor = Color.FromArgb(153, 153, 153);
-            formFieldsGrid.Columns.Add(ff_c2);
+            tbFormElement.DefaultCellStyle.ForeColor = Color.FromArgb(153, 153, 153);
+            formFieldsGrid.Columns.Add(tbFormElement);
 
-            DataGridViewTextBoxColumn ff_c3 = new DataGridViewTextBoxColumn()
+            DataGridViewTextBoxColumn tbPrefix = new DataGridViewTextBoxColumn()
             {
                 HeaderText = "Prefix",
                 Name = "tbPrefix",
                 MinimumWidth = 47
             };
-            formFieldsGrid.Columns.Add(ff_c3);
+            formFieldsGrid.Columns.Add(tbPrefix);
 
-            DataGridViewTextBoxColumn ff_c4 = new DataGridViewTextBoxColumn()
+            DataGridViewTextBoxColumn tbSuffix = new DataGridViewTextBoxColumn()
             {
                 HeaderText = "Suffix",
                 Name = "tbSuffix",
                 MinimumWidth = 47
             };
-            formFieldsGrid.Columns.Add(ff_c4);
+            formFieldsGrid.Columns.Add(tbSuffix);
 
-            DataGridViewTextBoxColumn ff_c5 = new DataGridViewTextBoxColumn()
+            DataGridViewTextBoxColumn tbGetTemplate = new DataGridViewTextBoxColumn()
             {
                 HeaderText = "Get template",
                 Name = "tbGetTemplate",
                 MinimumWidth = 220
             };
-            formFieldsGrid.Columns.Add(ff_c5);
+            formFieldsGrid.Columns.Add(tbGetTemplate);
 
-            DataGridViewTextBoxColumn ff_c6 = new DataGridViewTextBoxColumn()
+            DataGridViewTextBoxColumn tbSetTemplate = new DataGridViewTextBoxColumn()
             {
                 HeaderText = "Set template",
                 Name = "tbSetTemplate",
                 MinimumWidth = 220
             };
-            formFieldsGrid.Columns.Add(ff_c6);
+            formFieldsGrid.Columns.Add(tbSetTemplate);
 
             List<Models.FormField> formFields = ProfileDataAccess.Data.GetFormFields(ProfileId);
 

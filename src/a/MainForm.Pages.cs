@@ -88,7 +88,7 @@ namespace a
                 DataGridViewLinkColumn linkView = new DataGridViewLinkColumn()
                 {
                     HeaderText = string.Empty,
-                    Name = "lbPrview",
+                    Name = "lbPreview",
                     MinimumWidth = 80
                 };
                 pageGrid.Columns.Add(linkView);

@@ -897,9 +897,9 @@ namespace a
             // The hidden ID column is the key that the template, prefix and suffix lookups compare
             // against.
             formFieldTypesGrid.Columns.Add(new DataGridViewTextBoxColumn() { HeaderText = "ID", Name = "tbId", Visible = false });
-            DataGridViewTextBoxColumn ff_c2 = new DataGridViewTextBoxColumn() { HeaderText = "Form field", Name = "tbFormElement", ReadOnly = true, MinimumWidth = 130 };
-            ff_c2.DefaultCellStyle.ForeColor = Color.FromArgb(153, 153, 153);
-            formFieldTypesGrid.Columns.Add(ff_c2);
+            DataGridViewTextBoxColumn tbFormElement = new DataGridViewTextBoxColumn() { HeaderText = "Form field", Name = "tbFormElement", ReadOnly = true, MinimumWidth = 130 };
+            tbFormElement.DefaultCellStyle.ForeColor = Color.FromArgb(153, 153, 153);
+            formFieldTypesGrid.Columns.Add(tbFormElement);
             formFieldTypesGrid.Columns.Add(new DataGridViewTextBoxColumn() { HeaderText = "Template", Name = "tbTemplate", MinimumWidth = 400 });
             formFieldTypesGrid.Columns.Add(new DataGridViewTextBoxColumn() { HeaderText = "Prefix", Name = "tbPrefix", MinimumWidth = 47 });
             formFieldTypesGrid.Columns.Add(new DataGridViewTextBoxColumn() { HeaderText = "Suffix", Name = "tbSuffix", MinimumWidth = 47 });
@@ -1124,7 +1124,7 @@ namespace a
             formBuilderTabControl.SelectedIndex = 0;
         }
 
-        #region Grid builder
+        #region Form builder events
         private void GridCellActivated(object sender, DataGridViewCellEventArgs e)
         {
             // A RowIndex of -1 is the column header row; activating it must not open the editor.
